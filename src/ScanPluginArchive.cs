@@ -755,7 +755,7 @@ namespace jalriRen
         /// </summary>
         private ulong FindInCatalog(string name, ulong isParentStrict, ScanParams scanParams)
         {
-            foreach (var value in scanParams.Database.ListChildsStrict(isParentStrict))
+            foreach (var value in scanParams.Database.ListChildsStrict(isParentStrict, false))
             {
                 var item = scanParams.Database.LoadItem(value);
                 var sameName = string.Compare(name, item.GetValue(3003),

@@ -122,7 +122,7 @@ namespace jalriRen
                     {
                         // Only the first cover becomes the thumbnail. The cover entries are temp
                         // file paths, and every one of them is deleted afterwards.
-                        if (pictureHelper.LoadFromFile(eBook.Covers[0]))
+                        if (pictureHelper.LoadFromFile(eBook.Covers[0], true))
                         {
                             scanParam.SetLastThumbnail(pictureHelper.GetImage(), path);
                             pictureHelper.SavePictureToDb(idItem, item, scanParam.Database);

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.Threading;
+using jalriRen.pellaNix;
+
+namespace jalriRen.Tests
+{
+    /// <summary>
+    /// A temp folder with an empty catalogue file, and the reads the tests make of it.
+    /// </summary>
+    internal sealed class TestCatalog : IDisposable
+    {
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "jalriRen-test-" + Guid.NewGuid().ToString("N"));
+        public readonly string CatalogFile;
+
+        public TestCatalog()
+        {
+            Directory.CreateDirectory(Folder);
+            CatalogFile = Path.Combine(Folder, "catalog.w3cat");
+            File.WriteAllBytes(CatalogFile, new byte[0]);
+        }
+
+        public string MakeFile(string relativePath, string text = "some text")
+        {
+            var path = Path.Combine(Folder, relativePath);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, text);
+            return path;
+        }
+
+        /// <summary>A catalogue with its tables, opened as MainWnd opens it.</summary>
+        public ScanParams OpenParams()
+        {
+            var scanParams = new ScanParams { CatalogFile = CatalogFile };
+            if (new FileInfo(CatalogFile).Length == 0)
+            {
+                scanParams.Database.CreateDatabase(CatalogFile);
+            }
+            scanParams.Database.OpenDatabase(CatalogFile);
+            return scanParams;
+        }
+
+        /// <summary>Runs a scan or sync through DiskScanner and waits for its end.</summary>
+        public bool Run(ScanParams scanParams)
+        {
+            var finished = new ManualResetEvent(false);
+            var success = false;
+            var scanner = new DiskScanner(scanParams);
+            scanner.ThreadFinished += ok => { success = ok; finished.Set(); };
+            scanner.Start();
+            if (!finished.WaitOne(TimeSpan.FromMinutes(2)))
+            {
+                throw new TimeoutException("the scanner did not finish");
+            }
+            scanParams.Database.CloseDatabase();
+            return success;
+        }
+
+        public List<object[]> Query(string sql, params object[] args)
+        {
+            var rows = new List<object[]>();
+            using (var db = new SQLiteConnection(string.Format("Data Source={0};Version=3;", CatalogFile)))
+            {
+                db.Open();
+                using (var command = new SQLiteCommand(sql, db))
+                {
+                    for (var i = 0; i < args.Length; i++)
+                    {
+                        command.Parameters.Add(new SQLiteParameter("@p" + i, args[i]));
+                    }
+                    using (var reader = command.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            var row = new object[reader.FieldCount];
+                            reader.GetValues(row);
+                            rows.Add(row);
+                        }
+                    }
+                }
+            }
+            return rows;
+        }
+
+        public object Scalar(string sql, params object[] args)
+        {
+            var rows = Query(sql, args);
+            return rows.Count == 0 ? null : rows[0][0];
+        }
+
+        public void Dispose()
+        {
+            SQLiteConnection.ClearAllPools();
+            try
+            {
+                Directory.Delete(Folder, true);
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}
