@@ -692,6 +692,7 @@ namespace jalriRen
                 // later in Shown once the lock is taken. Any throw before this point leaves
                 // _diskScanner null.
                 _diskScanner.ThreadFinished += OnThreadFinished;
+                _diskScanner.SyncFinished += OnSyncFinished;
             }
             catch (Exception ex)
             {
