@@ -4,6 +4,10 @@ using System.Data.SQLite;
 using System.IO;
 using System.Threading;
 using jalriRen.pellaNix;
+using Xunit;
+
+// Settings are static and the registry is shared: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace jalriRen.Tests
 {
