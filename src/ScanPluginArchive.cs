@@ -589,7 +589,7 @@ namespace jalriRen
             var comment = item.GetValue(ShItemProps.KeySummaryComment);
             // Without a sync, or when comments are not kept, the entry's comment always replaces
             // the stored one, even if it is empty.
-            if (!scanParams.IsSync || !scanParams.KeepCommentsOnSync || string.IsNullOrEmpty(comment))
+            if (!scanParams.IsSync || !scanParams.KeepCommentsOnSync || !string.IsNullOrEmpty(comment))
             {
                 ritem.SetValue(ShItemProps.KeySummaryComment, comment);
                 syncTracker = true;
@@ -653,6 +653,11 @@ namespace jalriRen
                     scanParams.SyncItemsAdded.Add(id);
                 }
                 scanParams.IncrementFiles();
+            }
+            else
+            {
+                // An entry found in the catalogue during a sync is saved with its new values.
+                scanParams.Database.UpdateItem(ritem);
             }
             // Size comes from the stored value, so an entry with no size counts as 0 in the folder
             // totals.
@@ -738,6 +743,11 @@ namespace jalriRen
                     }
                     UpdateFolderSizes(treeItemRoot, true, scanParam);
                     item.CatalogType = 100;
+                    // The archive's comment, by the same rule as the grabber's comment record.
+                    if (!string.IsNullOrEmpty(zipFile.Comment) || (scanParam.IsSync && !scanParam.KeepCommentsOnSync))
+                    {
+                        item.SetValue(ShItemProps.KeySummaryComment, zipFile.Comment);
+                    }
                     return true;
                 }
             }
