@@ -1,9 +1,202 @@
-// SKELETON: compiles only; its issue fills it.
+// rawwcget: a stand-in for the RAW helper that ScanPluginRaw runs beside jalriRen.exe, which is
+// not part of this program. It reads a TIFF-based RAW file (DNG, NEF, CR2, ARW, ORF, PEF, TIFF)
+// with MetadataExtractor, saves its largest embedded JPEG preview and its XMP packet to temp files,
+// writes the camera fields under the catalogue's field codes to a JSON file in the temp folder and
+// prints {"7002":"<that file's name>"}. A file it cannot read gives a line starting with E.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Web.Script.Serialization;
+using MetadataExtractor;
+using MetadataExtractor.Formats.Exif;
+using MetadataExtractor.Formats.Xmp;
+using XmpCore;
+using XmpCore.Options;
+
 internal static class Program
 {
+    // field codes of the catalogue (PropertyID)
+    private const int Comment = 2;
+    private const int Make = 5000;
+    private const int Model = 5001;
+    private const int UserComment = 5002;
+    private const int Width = 5004;
+    private const int Height = 5005;
+    private const int Orientation = 5006;
+    private const int Flash = 5007;
+    private const int IsoSpeed = 5013;
+    private const int FocalLength = 5015;
+    private const int FNumber = 5017;
+    private const int DateTaken = 5028;
+    // the temp file: the JSON file's name in the printed line, the preview's full path in the file
+    private const int TempFile = 7002;
+    private const int XmpFile = 7003;
+
     private static int Main(string[] args)
     {
-        System.Console.WriteLine("E not implemented");
-        return 1;
+        // Started as "<folder>\rawwcget.exe" under Mono (MONO_IOMAP), the runtime takes the folder
+        // above as the application base, so the packages are looked for beside the exe itself.
+        AppDomain.CurrentDomain.AssemblyResolve += LoadBesideExe;
+        return Run(args);
+    }
+
+    private static Assembly LoadBesideExe(object sender, ResolveEventArgs e)
+    {
+        var file = Path.Combine(Path.GetDirectoryName(typeof(Program).Assembly.Location), new AssemblyName(e.Name).Name + ".dll");
+        return File.Exists(file) ? Assembly.LoadFrom(file) : null;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static int Run(string[] args)
+    {
+        try
+        {
+            if (args.Length != 1)
+            {
+                Console.WriteLine("E usage: rawwcget <raw file>");
+                return 1;
+            }
+            var path = args[0];
+            var directories = ImageMetadataReader.ReadMetadata(path);
+            var exif = directories.OfType<ExifDirectoryBase>().ToList();
+            if (exif.Count == 0)
+            {
+                Console.WriteLine("E no Exif data in " + path);
+                return 1;
+            }
+
+            var fields = new Dictionary<string, string>();
+            Put(fields, Make, Text(exif, ExifDirectoryBase.TagMake));
+            Put(fields, Model, Text(exif, ExifDirectoryBase.TagModel));
+            Put(fields, UserComment, exif.Where(d => d.ContainsTag(ExifDirectoryBase.TagUserComment)).Select(d => d.GetDescription(ExifDirectoryBase.TagUserComment)).FirstOrDefault());
+            Put(fields, Comment, Text(exif, ExifDirectoryBase.TagImageDescription));
+            Put(fields, Flash, Text(exif, ExifDirectoryBase.TagFlash));
+            Put(fields, FocalLength, Text(exif, ExifDirectoryBase.TagFocalLength));
+            Put(fields, IsoSpeed, Text(exif, ExifDirectoryBase.TagIsoEquivalent));
+            Put(fields, FNumber, Text(exif, ExifDirectoryBase.TagFNumber));
+            Put(fields, Orientation, Text(exif, ExifDirectoryBase.TagOrientation));
+            // the raw image is the largest one the file describes; the previews are smaller
+            Put(fields, Width, Largest(exif, ExifDirectoryBase.TagImageWidth, ExifDirectoryBase.TagExifImageWidth));
+            Put(fields, Height, Largest(exif, ExifDirectoryBase.TagImageHeight, ExifDirectoryBase.TagExifImageHeight));
+            foreach (var directory in exif)
+            {
+                if (directory.TryGetDateTime(ExifDirectoryBase.TagDateTimeOriginal, out var taken))
+                {
+                    // as the catalogue writes dates (StringConverter.ToDbString)
+                    Put(fields, DateTaken, taken.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
+                    break;
+                }
+            }
+
+            var xmp = directories.OfType<XmpDirectory>().FirstOrDefault(d => d.XmpMeta != null);
+            if (xmp != null)
+            {
+                var xmpFile = NewTempFile(".xmp");
+                File.WriteAllText(xmpFile, XmpMetaFactory.SerializeToString(xmp.XmpMeta, new SerializeOptions()), new UTF8Encoding(false));
+                Put(fields, XmpFile, xmpFile);
+            }
+
+            var preview = LargestPreview(path, exif);
+            if (preview != null)
+            {
+                var previewFile = NewTempFile(".jpg");
+                File.WriteAllBytes(previewFile, preview);
+                Put(fields, TempFile, previewFile);
+            }
+
+            var serializer = new JavaScriptSerializer();
+            var jsonFile = NewTempFile(".json");
+            File.WriteAllText(jsonFile, serializer.Serialize(fields), new UTF8Encoding(false));
+            Console.WriteLine(serializer.Serialize(new Dictionary<string, string> { { TempFile.ToString(CultureInfo.InvariantCulture), Path.GetFileName(jsonFile) } }));
+            return 0;
+        }
+        catch (Exception ex)
+        {
+            Console.WriteLine("E " + ex.Message.Replace('\r', ' ').Replace('\n', ' '));
+            return 1;
+        }
+    }
+
+    private static void Put(Dictionary<string, string> fields, int code, string value)
+    {
+        if (value != null)
+        {
+            fields[code.ToString(CultureInfo.InvariantCulture)] = value.Trim();
+        }
+    }
+
+    /// <summary>
+    /// The tag's value in the first directory holding it, a fraction as a decimal number.
+    /// </summary>
+    private static string Text(List<ExifDirectoryBase> exif, int tag)
+    {
+        var directory = exif.FirstOrDefault(d => d.ContainsTag(tag));
+        if (directory == null)
+        {
+            return null;
+        }
+        var value = directory.GetObject(tag);
+        return value is Rational rational ? rational.ToDouble().ToString(CultureInfo.InvariantCulture) : directory.GetString(tag);
+    }
+
+    private static string Largest(List<ExifDirectoryBase> exif, params int[] tags)
+    {
+        long largest = 0;
+        foreach (var directory in exif)
+        {
+            foreach (var tag in tags)
+            {
+                if (directory.TryGetInt64(tag, out var value) && value > largest)
+                {
+                    largest = value;
+                }
+            }
+        }
+        return largest > 0 ? largest.ToString(CultureInfo.InvariantCulture) : null;
+    }
+
+    /// <summary>
+    /// The largest JPEG the file's IFDs point at: a thumbnail or preview (JPEGInterchangeFormat and
+    /// its length) or a JPEG-compressed image in one strip. TIFF offsets count from the file's
+    /// start in TIFF-based RAW files.
+    /// </summary>
+    private static byte[] LargestPreview(string path, List<ExifDirectoryBase> exif)
+    {
+        const int jpegOffset = 0x0201, jpegLength = 0x0202, compression = 0x0103, stripOffsets = 0x0111, stripByteCounts = 0x0117;
+        byte[] largest = null;
+        using (var file = File.OpenRead(path))
+        {
+            foreach (var directory in exif)
+            {
+                long offset, length;
+                if (!(directory.TryGetInt64(jpegOffset, out offset) && directory.TryGetInt64(jpegLength, out length))
+                    && !(directory.TryGetInt32(compression, out var method) && (method == 6 || method == 7)
+                         && directory.TryGetInt64(stripOffsets, out offset) && directory.TryGetInt64(stripByteCounts, out length)))
+                {
+                    continue;
+                }
+                if (offset <= 0 || length <= 2 || offset + length > file.Length || (largest != null && length <= largest.Length))
+                {
+                    continue;
+                }
+                var data = new byte[length];
+                file.Position = offset;
+                if (file.Read(data, 0, data.Length) == data.Length && data[0] == 0xFF && data[1] == 0xD8)
+                {
+                    largest = data;
+                }
+            }
+        }
+        return largest;
+    }
+
+    private static string NewTempFile(string extension)
+    {
+        return Path.Combine(Path.GetTempPath(), "rawwcget-" + Guid.NewGuid().ToString("N") + extension);
     }
 }
