@@ -26,7 +26,7 @@ namespace jalriRen.FFmpeg
             {
                 if (string.IsNullOrEmpty(_ffmpegModulePath))
                 {
-                    // Computed once as the running exe's folder plus \x64 or \x86 by OS bitness,
+                    // Computed once as the program's own folder plus \x64 or \x86 by OS bitness,
                     // plus \ffmpeg.exe.
                     _ffmpegModulePath = GetCurrentProcessFolder() + (Win64Checker.Is64BitOperatingSystem ? kX64 : kX86) + kFFmpegModule;
                 }
@@ -151,7 +151,7 @@ namespace jalriRen.FFmpeg
 
         static string GetCurrentProcessFolder()
         {
-            return Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+            return ScanPluginBase.GetCurrentProcessFolder();
         }
     }
 }
