@@ -110,7 +110,7 @@ namespace jalriRen.Tests
                 var epub3 = path.EndsWith("3.epub");
                 using (var zip = new ZipFile())
                 {
-                    zip.AddEntry("mimetype", "application/epub+zip");
+                    zip.AddEntry("mimetype", Encoding.ASCII.GetBytes("application/epub+zip"));
                     zip.AddEntry("META-INF/container.xml", "<container xmlns=\"urn:oasis:names:tc:opendocument:xmlns:container\"><rootfiles>" +
                         "<rootfile full-path=\"OEBPS/content.opf\" media-type=\"application/oebps-package+xml\"/></rootfiles></container>");
                     zip.AddEntry("OEBPS/content.opf", "<package xmlns=\"http://www.idpf.org/2007/opf\"><metadata xmlns:dc=\"http://purl.org/dc/elements/1.1/\">" +
