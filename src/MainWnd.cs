@@ -267,10 +267,11 @@ namespace jalriRen
 
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
-            // These four codes are expected endings, and any other code is reported as an internal
-            // error before closing. A failure to show the message is ignored so that closing still
-            // proceeds.
-            if (_scanParams.ErrorCode != ScanParams.ErrorCodes.CancelledByUser &&
+            // These four codes are expected endings, and NoError is a run still going, so any other
+            // code is reported as an internal error before closing. A failure to show the message
+            // is ignored so that closing still proceeds.
+            if (_scanParams.ErrorCode != ScanParams.ErrorCodes.NoError &&
+                _scanParams.ErrorCode != ScanParams.ErrorCodes.CancelledByUser &&
                 _scanParams.ErrorCode != ScanParams.ErrorCodes.WindowsShutDown &&
                 _scanParams.ErrorCode != ScanParams.ErrorCodes.SuccessfulCompletion &&
                 _scanParams.ErrorCode != ScanParams.ErrorCodes.LockFileExists)
