@@ -17,49 +17,17 @@ namespace jalriRen.Tests
     /// </summary>
     public class ArchiveTests : IDisposable
     {
-        private readonly bool[] _saved =
-        {
-            Settings.ScanArchivesEnable, Settings.ScanPicsEnable, Settings.ScanExifEnable, Settings.ScanMediaInfoEnable,
-            Settings.ScanId3Enable, Settings.ScanRawEnable, Settings.ScanTextEnable, Settings.ScanHtmlEnable,
-            Settings.ScanEbookEnable, Settings.ScanGeneralThumbnails
-        };
-        private readonly string _savedExtensions = Settings.ScanArchiveExtensions;
         private readonly TestCatalog _catalog = new TestCatalog();
 
         public ArchiveTests()
         {
+            TestCatalog.PluginsOff();
             Settings.ScanArchivesEnable = true;
             Settings.ScanArchiveExtensions = ScanPluginArchive.DefaultExtensions;
-            Settings.ScanPicsEnable = Settings.ScanExifEnable = Settings.ScanMediaInfoEnable = Settings.ScanId3Enable =
-                Settings.ScanRawEnable = Settings.ScanTextEnable = Settings.ScanHtmlEnable = Settings.ScanEbookEnable =
-                    Settings.ScanGeneralThumbnails = false;
-            // The runner shadow-copies jalriRen.exe alone into a folder of its own, where the plugin
-            // looks for its helper: the helper and its libraries are put there too.
-            var bin = Path.GetDirectoryName(new Uri(typeof(ScanPluginBase).Assembly.CodeBase).LocalPath);
-            var shadow = ScanPluginBase.GetCurrentProcessFolder();
-            foreach (var file in Directory.GetFiles(bin, "arcwcget.exe*").Concat(Directory.GetFiles(bin, "*.dll")))
-            {
-                var target = Path.Combine(shadow, Path.GetFileName(file));
-                if (!File.Exists(target))
-                {
-                    File.Copy(file, target);
-                }
-            }
         }
 
         public void Dispose()
         {
-            Settings.ScanArchivesEnable = _saved[0];
-            Settings.ScanPicsEnable = _saved[1];
-            Settings.ScanExifEnable = _saved[2];
-            Settings.ScanMediaInfoEnable = _saved[3];
-            Settings.ScanId3Enable = _saved[4];
-            Settings.ScanRawEnable = _saved[5];
-            Settings.ScanTextEnable = _saved[6];
-            Settings.ScanHtmlEnable = _saved[7];
-            Settings.ScanEbookEnable = _saved[8];
-            Settings.ScanGeneralThumbnails = _saved[9];
-            Settings.ScanArchiveExtensions = _savedExtensions;
             _catalog.Dispose();
         }
 

@@ -9,19 +9,12 @@ using Xunit;
 
 namespace jalriRen.Tests
 {
-    [CollectionDefinition("Dialogs", DisableParallelization = true)]
-    public class DialogsCollection
-    {
-    }
-
     /// <summary>
     /// Starts the program on the tests' X display and answers its dialogs with xdotool. The window
     /// titles get a tag through a translation file, so only this run's windows are found.
     /// </summary>
-    [Collection("Dialogs")]
     public class DialogTests
     {
-        private static readonly string Exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "jalriRen.exe");
         private readonly string _tag = Guid.NewGuid().ToString("N");
 
         [Fact]
@@ -38,22 +31,22 @@ namespace jalriRen.Tests
                     // written; whichever of the two it reads first, the other comes after it.
                     var pipes = new[] { Path.Combine(scan, "hold1.txt"), Path.Combine(scan, "hold2.txt") };
                     foreach (var pipe in pipes)
-                        Run("mkfifo", "\"" + pipe + "\"").WaitForExit();
+                        TestProgram.Run("mkfifo", "\"" + pipe + "\"").WaitForExit();
                     var program = Start(catalog, scan);
                     var writers = new List<Process>();
                     try
                     {
-                        WaitForWindow(scan + "/hold");
-                        Key(WaitForWindow("^Scanning the disk... " + _tag + "$"), "alt+s");
-                        Key(WaitForWindow("^Operation in progress... " + _tag + "$"), answer.Item1);
+                        TestProgram.WaitForWindow(scan + "/hold");
+                        TestProgram.Key(TestProgram.WaitForWindow("^Scanning the disk... " + _tag + "$"), "alt+s");
+                        TestProgram.Key(TestProgram.WaitForWindow("^Operation in progress... " + _tag + "$"), answer.Item1);
                         foreach (var pipe in pipes)
-                            writers.Add(Run("sh", "-c \": > '" + pipe + "'\""));
+                            writers.Add(TestProgram.Run("sh", "-c \": > '" + pipe + "'\""));
                         Assert.True(program.WaitForExit(60000), "the program did not end");
                     }
                     finally
                     {
-                        Kill(program);
-                        writers.ForEach(Kill);
+                        TestProgram.Kill(program);
+                        writers.ForEach(TestProgram.Kill);
                     }
                     Assert.Equal(answer.Item2, catalog.Scalar("select count(*) from w3_fileInfo"));
                 }
@@ -82,12 +75,12 @@ namespace jalriRen.Tests
                         var program = Start(catalog, Path.Combine(catalog.Folder, "scan"));
                         try
                         {
-                            Key(WaitForWindow("^The catalog file is locked " + _tag + "$"), takeOver ? "space" : "Escape");
+                            TestProgram.Key(TestProgram.WaitForWindow("^The catalog file is locked " + _tag + "$"), takeOver ? "space" : "Escape");
                             Assert.True(program.WaitForExit(60000), "the program did not end");
                         }
                         finally
                         {
-                            Kill(program);
+                            TestProgram.Kill(program);
                         }
                         Assert.Equal(takeOver ? 1L : 0L, catalog.Scalar("select count(*) from w3_items where name = 'one.txt'"));
                         Assert.Equal(takeOver ? null : lockText, File.Exists(lockFile) ? File.ReadAllText(lockFile) : null);
@@ -111,47 +104,7 @@ namespace jalriRen.Tests
             var settings = Path.Combine(catalog.Folder, "settings.json");
             File.WriteAllText(settings, "{\"Command\":\"scan\",\"ParentDecent\":\"1\",\"PathToScan\":\"" + pathToScan +
                                         "\",\"Translation\":\"" + translation + "\"}");
-            var info = new ProcessStartInfo("mono", "\"" + Exe + "\" \"" + catalog.CatalogFile + "\" \"" + settings + "\"") { UseShellExecute = false };
-            info.EnvironmentVariables["MONO_IOMAP"] = "all";
-            return Process.Start(info);
-        }
-
-        private static Process Run(string file, string arguments)
-        {
-            return Process.Start(new ProcessStartInfo(file, arguments)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true
-            });
-        }
-
-        /// <summary>The id of the first window whose title matches, polled for up to 30 s.</summary>
-        private static string WaitForWindow(string titlePattern)
-        {
-            for (var i = 0; i < 150; i++)
-            {
-                var search = Run("xdotool", "search --name \"" + titlePattern + "\"");
-                var found = search.StandardOutput.ReadToEnd().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-                search.WaitForExit();
-                if (found.Length > 0)
-                    return found[0];
-                Thread.Sleep(200);
-            }
-            throw new TimeoutException("no window " + titlePattern);
-        }
-
-        private static void Key(string window, string keys)
-        {
-            var xdotool = Run("xdotool", "key --window " + window + " " + keys);
-            xdotool.StandardError.ReadToEnd();
-            xdotool.WaitForExit();
-        }
-
-        private static void Kill(Process process)
-        {
-            if (!process.HasExited)
-                process.Kill();
+            return TestProgram.Start(null, catalog.CatalogFile, settings);
         }
     }
 }

@@ -17,21 +17,14 @@ namespace jalriRen.Tests
         /// <summary>Runs only the e-book plugin on a file made by make, returns the item's id.</summary>
         private static ulong Scan(TestCatalog catalog, string name, Action<string> make)
         {
-            Settings.ScanPicsEnable = Settings.ScanExifEnable = Settings.ScanArchivesEnable = false;
-            Settings.ScanMediaInfoEnable = Settings.ScanId3Enable = Settings.ScanRawEnable = false;
-            Settings.ScanTextEnable = Settings.ScanHtmlEnable = Settings.ScanGeneralThumbnails = false;
+            TestCatalog.PluginsOff();
             Settings.ScanEbookEnable = Settings.ScanEbookReplaceFilename = Settings.ScanEbookCreateKeyword = true;
             Settings.ScanEbookExtensions = ScanPluginEbook.DefaultExtensions;
             var path = Path.Combine(catalog.Folder, name);
             make(path);
             var scanParams = catalog.OpenParams();
-            var item = new PropertyList();
-            item.AddCommonInfo();
-            item.AddFileInfo();
-            item.CommonName = item.FileName = name;
-            var id = scanParams.Database.AddItem(item, 1, 1);
-            new ScanPluginBunch().ProcessFile(path, item, id, 1, scanParams);
-            scanParams.Database.UpdateItem(item);
+            ulong id;
+            TestCatalog.RunPlugins(scanParams, path, out id);
             scanParams.Database.CloseDatabase();
             return id;
         }

@@ -7,30 +7,8 @@ using Xunit;
 
 namespace jalriRen.Tests
 {
-    /// <summary>The media tests set the shared plugin options, so they run alone and set them back.</summary>
-    [CollectionDefinition("Media", DisableParallelization = true)]
-    public class MediaCollection
+    public class MediaTests
     {
-    }
-
-    [Collection("Media")]
-    public class MediaTests : IDisposable
-    {
-        private readonly FieldInfo[] _fields = typeof(Settings).GetFields();
-        private readonly object[] _saved;
-
-        public MediaTests()
-        {
-            _saved = Array.ConvertAll(_fields, f => f.GetValue(null));
-        }
-
-        public void Dispose()
-        {
-            for (var i = 0; i < _fields.Length; i++)
-            {
-                _fields[i].SetValue(null, _saved[i]);
-            }
-        }
 
         /// <summary>Makes a file with Debian's ffmpeg.</summary>
         private static void Ffmpeg(string arguments)
@@ -39,20 +17,6 @@ namespace jalriRen.Tests
             {
                 process.WaitForExit();
                 Assert.Equal(0, process.ExitCode);
-            }
-        }
-
-        /// <summary>
-        /// xunit shadow-copies jalriRen.exe alone: ffmpeg is linked beside the copy the plugin runs
-        /// from, as the build links it beside the exe.
-        /// </summary>
-        private static void LinkFFmpeg()
-        {
-            var folder = Path.Combine(ScanPluginBase.GetCurrentProcessFolder(), Environment.Is64BitOperatingSystem ? "x64" : "x86");
-            Directory.CreateDirectory(folder);
-            using (var process = Process.Start("ln", "-sf /usr/bin/ffmpeg \"" + Path.Combine(folder, "ffmpeg.exe") + "\""))
-            {
-                process.WaitForExit();
             }
         }
 
@@ -73,13 +37,7 @@ namespace jalriRen.Tests
             var path = Path.Combine(catalog.Folder, name);
             make(path);
             var scanParams = catalog.OpenParams();
-            var item = new PropertyList();
-            item.AddCommonInfo();
-            item.AddFileInfo();
-            item.CommonName = item.FileName = name;
-            id = scanParams.Database.AddItem(item, 1, 1);
-            processed = new ScanPluginBunch().ProcessFile(path, item, id, 1, scanParams);
-            scanParams.Database.UpdateItem(item);
+            processed = TestCatalog.RunPlugins(scanParams, path, out id);
             scanParams.Database.CloseDatabase();
             return scanParams;
         }
@@ -96,7 +54,6 @@ namespace jalriRen.Tests
         {
             Settings.ScanMediaInfoEnable = Settings.ScanMediaInfoThumbnails = true;
             Settings.ScanMediaPreferFFmpeg = Settings.ScanId3Enable = false;
-            LinkFFmpeg();
             using (var catalog = new TestCatalog())
             {
                 var scanParams = Scan(catalog, "clip.mp4", path => Ffmpeg("-f lavfi -i testsrc=duration=1:size=64x48:rate=10 -f lavfi -i sine=duration=1"

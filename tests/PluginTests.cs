@@ -10,50 +10,30 @@ using Xunit;
 namespace jalriRen.Tests
 {
     /// <summary>
-    /// The file plugins, run through ScanPluginBunch on items of a fresh catalogue. The settings
-    /// are static, so the tests that set them share a collection and do not run side by side.
+    /// The file plugins, run through ScanPluginBunch on items of a fresh catalogue.
     /// </summary>
-    [Collection("Settings")]
     public class PluginTests : IDisposable
     {
         private readonly TestCatalog _catalog = new TestCatalog();
         private readonly ScanParams _scanParams;
-        private readonly FieldInfo[] _fields = typeof(Settings).GetFields();
-        private readonly object[] _saved;
 
         public PluginTests()
         {
-            _saved = Array.ConvertAll(_fields, f => f.GetValue(null));
             _scanParams = _catalog.OpenParams();
-            Settings.ScanPicsEnable = Settings.ScanExifEnable = Settings.ScanArchivesEnable = Settings.ScanMediaInfoEnable
-                = Settings.ScanId3Enable = Settings.ScanRawEnable = Settings.ScanTextEnable = Settings.ScanHtmlEnable
-                = Settings.ScanEbookEnable = Settings.ScanGeneralThumbnails = false;
+            TestCatalog.PluginsOff();
         }
 
         public void Dispose()
         {
-            for (var i = 0; i < _fields.Length; i++)
-            {
-                _fields[i].SetValue(null, _saved[i]);
-            }
             _scanParams.Database.CloseDatabase();
             _catalog.Dispose();
         }
 
-        /// <summary>Adds an item for the file, runs the plugins on it and saves it.</summary>
         private bool Scan(string path, out long id, string comment = null)
         {
-            var item = new PropertyList();
-            item.AddCommonInfo();
-            item.AddFileInfo();
-            item.CommonName = item.FileName = Path.GetFileName(path);
-            if (comment != null)
-            {
-                item.SetValue(PropertyID.sComment, comment);
-            }
-            id = (long)_scanParams.Database.AddItem(item, 1, 1);
-            var result = new ScanPluginBunch().ProcessFile(path, item, item.Id, 1, _scanParams);
-            _scanParams.Database.UpdateItem(item);
+            ulong itemId;
+            var result = TestCatalog.RunPlugins(_scanParams, path, out itemId, comment);
+            id = (long)itemId;
             return result;
         }
 

@@ -14,29 +14,12 @@ namespace jalriRen.Tests
         /// <summary>Runs only the raw plugin (and its helper) on a file, returns the item's id.</summary>
         private static ulong Scan(TestCatalog catalog, string path)
         {
-            Settings.ScanPicsEnable = Settings.ScanExifEnable = Settings.ScanArchivesEnable = false;
-            Settings.ScanMediaInfoEnable = Settings.ScanId3Enable = Settings.ScanEbookEnable = false;
-            Settings.ScanTextEnable = Settings.ScanHtmlEnable = Settings.ScanGeneralThumbnails = false;
+            TestCatalog.PluginsOff();
             Settings.ScanRawEnable = true;
             Settings.ScanRawExtensions = ScanPluginRaw.DefaultExtensions;
-            // xunit shadow-copies jalriRen.exe: the helper goes beside the copy the plugin runs from
-            var built = Path.GetDirectoryName(new Uri(typeof(ScanPluginRaw).Assembly.CodeBase).LocalPath);
-            foreach (var name in new[] { "rawwcget.exe", "MetadataExtractor.dll", "XmpCore.dll" })
-            {
-                var beside = Path.Combine(ScanPluginBase.GetCurrentProcessFolder(), name);
-                if (!File.Exists(beside))
-                {
-                    File.Copy(Path.Combine(built, name), beside);
-                }
-            }
             var scanParams = catalog.OpenParams();
-            var item = new PropertyList();
-            item.AddCommonInfo();
-            item.AddFileInfo();
-            item.CommonName = item.FileName = Path.GetFileName(path);
-            var id = scanParams.Database.AddItem(item, 1, 1);
-            new ScanPluginBunch().ProcessFile(path, item, id, 1, scanParams);
-            scanParams.Database.UpdateItem(item);
+            ulong id;
+            TestCatalog.RunPlugins(scanParams, path, out id);
             scanParams.Database.CloseDatabase();
             return id;
         }

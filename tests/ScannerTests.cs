@@ -15,6 +15,8 @@ namespace jalriRen.Tests
             Settings.CalculateMD5 = true;
             Settings.Md5ExcludeSmall = false;
             Settings.SkipUnchangedFiles = true;
+            TestCatalog.PluginsOff();
+            Settings.ScanTextEnable = true;
             var scanParams = catalog.OpenParams();
             scanParams.IsScan = true;
             scanParams.PathToScan = path;

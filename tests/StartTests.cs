@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -51,14 +52,7 @@ namespace jalriRen.Tests
         /// <summary>Starts the program with its log in this test's application data folder.</summary>
         private Process Start(params string[] args)
         {
-            var exe = Path.Combine(ScanPluginBase.GetCurrentProcessFolder(), "jalriRen.exe");
-            var startInfo = new ProcessStartInfo("mono", string.Join(" ", new[] { exe }.Concat(args).Select(a => "\"" + a + "\"")))
-            {
-                UseShellExecute = false
-            };
-            startInfo.EnvironmentVariables["MONO_IOMAP"] = "all";
-            startInfo.EnvironmentVariables["XDG_CONFIG_HOME"] = _appData;
-            return Process.Start(startInfo);
+            return TestProgram.Start(new Dictionary<string, string> { { "XDG_CONFIG_HOME", _appData } }, args);
         }
 
         private string WaitForLog(string text)
@@ -87,15 +81,17 @@ namespace jalriRen.Tests
             };
             foreach (var oneCase in cases)
             {
-                using (var process = Start(oneCase.Skip(1).ToArray()))
+                var process = Start(oneCase.Skip(1).ToArray());
+                try
                 {
-                    var log = WaitForLog(oneCase[0]);
-                    Assert.DoesNotContain("[DebugMessage]", log);
-                    // the message box waits for its OK
-                    Assert.False(process.WaitForExit(500));
-                    Process.Start("xdotool", "search --sync --name ^Error$ key --window %1 Return").WaitForExit(20000);
-                    Assert.True(process.WaitForExit(20000));
+                    TestProgram.Key(TestProgram.WaitForWindow("^Error$"), "Return");
+                    Assert.True(process.WaitForExit(20000), "the program did not end");
                 }
+                finally
+                {
+                    TestProgram.Kill(process);
+                }
+                Assert.DoesNotContain("[DebugMessage]", WaitForLog(oneCase[0]));
                 foreach (var log in Directory.GetFiles(_appData, "*.log"))
                 {
                     File.Delete(log);

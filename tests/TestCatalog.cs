@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using jalriRen.pellaNix;
 using Xunit;
@@ -94,8 +95,41 @@ namespace jalriRen.Tests
             return rows.Count == 0 ? null : rows[0][0];
         }
 
+        /// <summary>Turns every file plugin off, so a test runs only those it turns on.</summary>
+        public static void PluginsOff()
+        {
+            Settings.ScanPicsEnable = Settings.ScanExifEnable = Settings.ScanArchivesEnable = Settings.ScanMediaInfoEnable =
+                Settings.ScanId3Enable = Settings.ScanRawEnable = Settings.ScanTextEnable = Settings.ScanHtmlEnable =
+                    Settings.ScanEbookEnable = Settings.ScanGeneralThumbnails = false;
+        }
+
+        /// <summary>
+        /// Adds an item for the file below the collection, runs the enabled plugins on it as the
+        /// scanner does, and saves it.
+        /// </summary>
+        public static bool RunPlugins(ScanParams scanParams, string path, out ulong id, string comment = null)
+        {
+            var item = new PropertyList();
+            item.AddCommonInfo();
+            item.AddFileInfo();
+            item.CommonName = item.FileName = Path.GetFileName(path);
+            if (comment != null)
+            {
+                item.SetValue(PropertyID.sComment, comment);
+            }
+            id = scanParams.Database.AddItem(item, 1, 1);
+            var result = new ScanPluginBunch().ProcessFile(path, item, id, 1, scanParams);
+            scanParams.Database.UpdateItem(item);
+            return result;
+        }
+
         public void Dispose()
         {
+            // The options a test set go back to what the registry holds.
+            foreach (var name in new[] { "LoadSettings", "OnAfterLoadSettings" })
+            {
+                typeof(Settings).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            }
             SQLiteConnection.ClearAllPools();
             try
             {
