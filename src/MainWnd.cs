@@ -604,6 +604,8 @@ namespace jalriRen
                                 if (ptTryLocation.X + Width / 3 >= rcScreen.Left && ptTryLocation.X <= rcScreen.Left + rcScreen.Width - 2 * Width / 3 &&
                                     ptTryLocation.Y >= rcScreen.Top && ptTryLocation.Y <= rcScreen.Top + rcScreen.Height - 2 * Height / 3)
                                 {
+                                    // Manual, or Mono centres the window on the screen once it shows.
+                                    StartPosition = FormStartPosition.Manual;
                                     Location = ptTryLocation;
                                     break;
                                 }

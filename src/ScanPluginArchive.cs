@@ -588,7 +588,8 @@ namespace jalriRen
             var syncTracker = false;
             var comment = item.GetValue(ShItemProps.KeySummaryComment);
             // Without a sync, or when comments are not kept, the entry's comment always replaces
-            // the stored one, even if it is empty.
+            // the stored one, even if it is empty; when they are kept, only a comment the archive
+            // has replaces it.
             if (!scanParams.IsSync || !scanParams.KeepCommentsOnSync || !string.IsNullOrEmpty(comment))
             {
                 ritem.SetValue(ShItemProps.KeySummaryComment, comment);
