@@ -12,17 +12,12 @@ namespace jalriRen
     internal static class ShellThumbnailGenerator
     {
         /// <summary>
-        /// The shell's SIIGBF flags.
+        /// The shell's SIIGBF flags that are asked for.
         /// </summary>
         [Flags]
         public enum ThumbnailOptions
         {
-            ResizeToFit = 0x00,
-            BiggerSizeOk = 0x01,
-            InMemoryOnly = 0x02,
-            IconOnly = 0x04,
-            ThumbnailOnly = 0x08,
-            InCacheOnly = 0x10
+            ThumbnailOnly = 0x08
         }
 
         /// <summary>
