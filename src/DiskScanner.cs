@@ -219,7 +219,7 @@ namespace jalriRen
             if (_scanParams.IsFile)
             {
                 _scanParams.IncrementFiles();
-                ProcessFileContents((FileInfo)rootInfo, root, idRoot, _scanParams.IdParentDecent);
+                ProcessFileContents((FileInfo)rootInfo, root, idRoot, _scanParams.IdParentDecent, false);
                 return;
             }
             _scanParams.Database.UpdateItemSize(idRoot, ScanFolder((DirectoryInfo)rootInfo, idRoot));
@@ -407,7 +407,7 @@ namespace jalriRen
                     return size;
                 }
                 _scanParams.IncrementFiles();
-                ProcessFileContents((FileInfo)entry, item, id, idParent);
+                ProcessFileContents((FileInfo)entry, item, id, idParent, false);
                 return (ulong)((FileInfo)entry).Length;
             }
             catch (Exception ex)
@@ -484,9 +484,8 @@ namespace jalriRen
                 return (ulong)file.Length;
             }
             FillFileInfo(item, file);
-            _scanParams.Database.UpdateItem(item);
             _scanParams.SyncItemsUpdated.Add(idItem);
-            ProcessFileContents(file, item, idItem, idParent);
+            ProcessFileContents(file, item, idItem, idParent, true);
             return (ulong)file.Length;
         }
 
@@ -530,34 +529,29 @@ namespace jalriRen
         }
 
         /// <summary>
-        /// The hashes the options ask for, then the plugins; the item is saved again when a
-        /// plugin filled it.
+        /// The hashes the options ask for, then the plugins; the item is saved once, when it
+        /// changed before (changed) or here.
         /// </summary>
-        private void ProcessFileContents(FileInfo file, PropertyList item, ulong idItem, ulong idParent)
+        private void ProcessFileContents(FileInfo file, PropertyList item, ulong idItem, ulong idParent, bool changed)
         {
             var path = file.FullName;
             if (!Settings.Md5ExcludeSmall || file.Length >= Settings.Md5ExcludeSmallSize)
             {
-                var hashed = false;
                 if (Settings.CalculateMD5)
                 {
-                    hashed = Hash(path, Properties.Resources.CalculatingMD5, MD5.Create(), item, CGlobals.FileMD5Index);
+                    changed = Hash(path, Properties.Resources.CalculatingMD5, MD5.Create(), item, CGlobals.FileMD5Index) || changed;
                 }
                 if (Settings.CalculateCRC32)
                 {
-                    hashed = Hash(path, Properties.Resources.CalculatingCRC32, new Crc32(), item, CGlobals.FileCrc32Index) || hashed;
+                    changed = Hash(path, Properties.Resources.CalculatingCRC32, new Crc32(), item, CGlobals.FileCrc32Index) || changed;
                 }
                 if (Settings.CalculateSHA256)
                 {
-                    hashed = Hash(path, Properties.Resources.CalculatingSHA256, SHA256.Create(), item, w3Consts.W3_FIELD_FILE_SHA256) || hashed;
-                }
-                if (hashed)
-                {
-                    _scanParams.Database.UpdateItem(idItem, item);
+                    changed = Hash(path, Properties.Resources.CalculatingSHA256, SHA256.Create(), item, w3Consts.W3_FIELD_FILE_SHA256) || changed;
                 }
             }
             var lastThumbnailPath = _scanParams.LastThumbnailPath;
-            if (_plugins.ProcessFile(path, item, idItem, idParent, _scanParams))
+            if (_plugins.ProcessFile(path, item, idItem, idParent, _scanParams) || changed)
             {
                 _scanParams.Database.UpdateItem(idItem, item);
             }
