@@ -5,6 +5,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using Ionic.Crc;
 using jalriRen.pellaNix;
 
 namespace jalriRen
@@ -21,13 +22,15 @@ namespace jalriRen
         private const int kSyncStatusUpdated = 2;
         private const int kSyncStatusDeleted = 3;
 
-        private static readonly string[] RecycleBinFolders = { "$recycle.bin", "recycler", "recycled" };
+        private static readonly string[] _recycleBinFolders = { "$recycle.bin", "recycler", "recycled" };
 
         private readonly ScanParams _scanParams;
         private readonly Thread _thread;
         private readonly ManualResetEvent _running = new ManualResetEvent(true);
         private readonly List<Regex> _excludeMasks = new List<Regex>();
         private ScanPluginBunch _plugins;
+        // sync: the ids in the catalogue's tree below the sync root when the run began
+        private HashSet<ulong> _inTree;
 
         /// <summary>
         /// Raised on the scanner's thread when the run has ended; true when it ended well.
@@ -79,29 +82,26 @@ namespace jalriRen
             {
                 _scanParams.KeepCommentsOnSync = Settings.KeepCommentsOnSync;
                 _scanParams.LastProcessedFilename = _scanParams.Translation.Translate(Properties.Resources.OpeningTheCatalogAndLoadingTags);
-                if (OpenCatalog())
+                _scanParams.Database.TransactionStart();
+                try
                 {
-                    _scanParams.Database.TransactionStart();
-                    try
+                    if (_scanParams.IsSync)
                     {
-                        if (_scanParams.IsSync)
-                        {
-                            Sync();
-                            SyncFinished?.Invoke(_scanParams.ErrorCode == ScanParams.ErrorCodes.NoError);
-                        }
-                        else
-                        {
-                            Scan();
-                        }
+                        Sync();
+                        SyncFinished?.Invoke(_scanParams.ErrorCode == ScanParams.ErrorCodes.NoError);
                     }
-                    catch (Exception ex)
+                    else
                     {
-                        Logger.WriteLine(ex, Logger.Levels.CriticalError);
-                        _scanParams.ErrorCode = ScanParams.ErrorCodes.UnhandledException;
-                        _scanParams.TransactAction = ScanParams.TransactActions.Rollback;
+                        Scan();
                     }
-                    EndTransaction();
                 }
+                catch (Exception ex)
+                {
+                    Logger.WriteLine(ex, Logger.Levels.CriticalError);
+                    _scanParams.ErrorCode = ScanParams.ErrorCodes.UnhandledException;
+                    _scanParams.TransactAction = ScanParams.TransactActions.Rollback;
+                }
+                EndTransaction();
                 DeleteTempFiles();
             }
             catch (Exception ex)
@@ -116,21 +116,6 @@ namespace jalriRen
             var success = _scanParams.ErrorCode == ScanParams.ErrorCodes.SuccessfulCompletion;
             Program.Succeeded = success;
             ThreadFinished?.Invoke(success);
-        }
-
-        /// <summary>
-        /// A zero-length catalogue file gets its tables, and is opened again with them.
-        /// </summary>
-        private bool OpenCatalog()
-        {
-            var file = _scanParams.CatalogFile;
-            if (new FileInfo(file).Length == 0 &&
-                (!_scanParams.Database.CreateDatabase(file) || !_scanParams.Database.OpenDatabase(file)))
-            {
-                _scanParams.ErrorCode = ScanParams.ErrorCodes.CantOpenCatalog;
-                return false;
-            }
-            return true;
         }
 
         private void EndTransaction()
@@ -218,7 +203,6 @@ namespace jalriRen
             ItemDone(path);
             if (_scanParams.IsFile)
             {
-                _scanParams.IncrementFiles();
                 ProcessFileContents((FileInfo)rootInfo, root, idRoot, _scanParams.IdParentDecent, false);
                 return;
             }
@@ -238,6 +222,10 @@ namespace jalriRen
             _scanParams.IsRoot = IsDriveRoot(path);
             _scanParams.IsRootDetected = true;
             PrepareWalk(path);
+            ItemDone(path);
+            // A deleted item leaves only the decent tree (DeleteBranch), so it stays a strict child:
+            // one not in the tree neither matches an entry nor counts as deleted again.
+            _inTree = new HashSet<ulong>(_scanParams.Database.ListWholeBranchDecentFull(_scanParams.IdSyncRoot));
 
             var size = SyncFolder(new DirectoryInfo(path), _scanParams.IdSyncRoot);
             if (_scanParams.StopRequested)
@@ -251,7 +239,7 @@ namespace jalriRen
             kept.UnionWith(_scanParams.SyncItemsAdded);
             foreach (var id in _scanParams.Database.ListWholeBranchStrictFull(_scanParams.IdSyncRoot))
             {
-                if (kept.Add(id))
+                if (_inTree.Contains(id) && kept.Add(id))
                 {
                     _scanParams.SyncItemsDeleted.Add(id);
                     _scanParams.Database.DeleteBranch(id);
@@ -298,7 +286,8 @@ namespace jalriRen
             _plugins = new ScanPluginBunch();
             if (Directory.Exists(path))
             {
-                _scanParams.FilesTotal = Math.Max(1, CountItems(new DirectoryInfo(path)));
+                // the root and all below it, as ItemDone counts them
+                _scanParams.FilesTotal = CountItems(new DirectoryInfo(path)) + 1;
             }
         }
 
@@ -353,7 +342,7 @@ namespace jalriRen
             }
             if (isFolder)
             {
-                return Settings.DoNotScanRecycleBin && Array.IndexOf(RecycleBinFolders, entry.Name.ToLowerInvariant()) >= 0;
+                return Settings.DoNotScanRecycleBin && Array.IndexOf(_recycleBinFolders, entry.Name.ToLowerInvariant()) >= 0;
             }
             if (Settings.ScanFoldersOnly)
             {
@@ -406,7 +395,6 @@ namespace jalriRen
                     _scanParams.Database.UpdateItemSize(id, size);
                     return size;
                 }
-                _scanParams.IncrementFiles();
                 ProcessFileContents((FileInfo)entry, item, id, idParent, false);
                 return (ulong)((FileInfo)entry).Length;
             }
@@ -428,7 +416,7 @@ namespace jalriRen
             var children = new Dictionary<string, ulong>(StringComparer.CurrentCultureIgnoreCase);
             foreach (var id in _scanParams.Database.ListChildsStrict(idFolder, false))
             {
-                var child = _scanParams.Database.LoadItem(id);
+                var child = _inTree.Contains(id) ? _scanParams.Database.LoadItem(id) : null;
                 if (child != null && !children.ContainsKey(child.FileName))
                 {
                     children.Add(child.FileName, id);
@@ -472,13 +460,13 @@ namespace jalriRen
                 _scanParams.Database.UpdateItemSize(idItem, folderSize);
                 return folderSize;
             }
-            _scanParams.IncrementFiles();
             var file = (FileInfo)entry;
             var item = _scanParams.Database.LoadItem(idItem);
             var unchanged = item.GetValue<ulong>(CGlobals.FileSizeIndex) == (ulong)file.Length &&
                             item.GetValue(CGlobals.FileChangeDateIndex) == StringConverter.ToDbString(file.LastWriteTime);
             if (unchanged && Settings.SkipUnchangedFiles)
             {
+                _scanParams.IncrementFiles();
                 // What lies below the item, such as an archive's entries, stays as it is.
                 _scanParams.SyncItemsTouched.AddRange(_scanParams.Database.ListWholeBranchStrictFull(idItem));
                 return (ulong)file.Length;
@@ -539,19 +527,25 @@ namespace jalriRen
             {
                 if (Settings.CalculateMD5)
                 {
-                    changed = Hash(path, Properties.Resources.CalculatingMD5, MD5.Create(), item, CGlobals.FileMD5Index) || changed;
+                    changed = Hash(path, Properties.Resources.CalculatingMD5, stream => Hex(MD5.Create(), stream), item, CGlobals.FileMD5Index) || changed;
                 }
                 if (Settings.CalculateCRC32)
                 {
-                    changed = Hash(path, Properties.Resources.CalculatingCRC32, new Crc32(), item, CGlobals.FileCrc32Index) || changed;
+                    changed = Hash(path, Properties.Resources.CalculatingCRC32, stream => new CRC32().GetCrc32(stream).ToString("x8"), item, CGlobals.FileCrc32Index) || changed;
                 }
                 if (Settings.CalculateSHA256)
                 {
-                    changed = Hash(path, Properties.Resources.CalculatingSHA256, SHA256.Create(), item, w3Consts.W3_FIELD_FILE_SHA256) || changed;
+                    changed = Hash(path, Properties.Resources.CalculatingSHA256, stream => Hex(SHA256.Create(), stream), item, w3Consts.W3_FIELD_FILE_SHA256) || changed;
                 }
             }
             var lastThumbnailPath = _scanParams.LastThumbnailPath;
-            if (_plugins.ProcessFile(path, item, idItem, idParent, _scanParams) || changed)
+            var processed = _plugins.ProcessFile(path, item, idItem, idParent, _scanParams);
+            if (!processed)
+            {
+                // A plugin counts the file it handles in a counter of its own.
+                _scanParams.IncrementFiles();
+            }
+            if (processed || changed)
             {
                 _scanParams.Database.UpdateItem(idItem, item);
             }
@@ -561,20 +555,14 @@ namespace jalriRen
             }
         }
 
-        private bool Hash(string path, string progressText, HashAlgorithm algorithm, PropertyList item, int field)
+        private bool Hash(string path, string progressText, Func<Stream, string> hash, PropertyList item, int field)
         {
             _scanParams.LastProcessedFilename = _scanParams.Translation.TranslateAndFormatString(progressText, path);
             try
             {
-                using (algorithm)
                 using (var stream = File.OpenRead(path))
                 {
-                    var sb = new StringBuilder();
-                    foreach (var b in algorithm.ComputeHash(stream))
-                    {
-                        sb.Append(b.ToString("x2"));
-                    }
-                    item.SetValue(field, sb.ToString());
+                    item.SetValue(field, hash(stream));
                     return true;
                 }
             }
@@ -582,6 +570,19 @@ namespace jalriRen
             {
                 Logger.WriteLine(ex, Logger.Levels.Error);
                 return false;
+            }
+        }
+
+        private static string Hex(HashAlgorithm algorithm, Stream stream)
+        {
+            using (algorithm)
+            {
+                var sb = new StringBuilder();
+                foreach (var b in algorithm.ComputeHash(stream))
+                {
+                    sb.Append(b.ToString("x2"));
+                }
+                return sb.ToString();
             }
         }
 
@@ -618,47 +619,5 @@ namespace jalriRen
             item.SetValue(CGlobals.VolumeAvailableCapacityIndex, drive.AvailableFreeSpace);
         }
 
-        /// <summary>
-        /// CRC-32 (IEEE 802.3), the checksum zip archives carry.
-        /// </summary>
-        private sealed class Crc32 : HashAlgorithm
-        {
-            private static readonly uint[] Table = MakeTable();
-            private uint _crc = 0xFFFFFFFF;
-
-            private static uint[] MakeTable()
-            {
-                var table = new uint[256];
-                for (uint i = 0; i < 256; i++)
-                {
-                    var c = i;
-                    for (var k = 0; k < 8; k++)
-                    {
-                        c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1;
-                    }
-                    table[i] = c;
-                }
-                return table;
-            }
-
-            public override void Initialize()
-            {
-                _crc = 0xFFFFFFFF;
-            }
-
-            protected override void HashCore(byte[] array, int ibStart, int cbSize)
-            {
-                for (var i = ibStart; i < ibStart + cbSize; i++)
-                {
-                    _crc = Table[(_crc ^ array[i]) & 0xFF] ^ (_crc >> 8);
-                }
-            }
-
-            protected override byte[] HashFinal()
-            {
-                var crc = ~_crc;
-                return new[] { (byte)(crc >> 24), (byte)(crc >> 16), (byte)(crc >> 8), (byte)crc };
-            }
-        }
     }
 }

@@ -509,7 +509,9 @@ namespace jalriRen
                     throw new ArgumentException(string.Format(_scanParams.Translation.Translate(Properties.Resources.CatalogFileDoesNotExist), _scanParams.CatalogFile));
 
                 Logger.WriteLine("[LoadScanParams] Trying to open the catalog file", Logger.Levels.DebugMessage);
-                if (!_scanParams.Database.OpenDatabase(_scanParams.CatalogFile))
+                // A new catalogue is an empty file: it gets its tables before it is opened.
+                var isNewCatalog = new System.IO.FileInfo(_scanParams.CatalogFile).Length == 0;
+                if ((isNewCatalog && !_scanParams.Database.CreateDatabase(_scanParams.CatalogFile)) || !_scanParams.Database.OpenDatabase(_scanParams.CatalogFile))
                     throw new ArgumentException(string.Format(_scanParams.Translation.Translate(Properties.Resources.CannotOpenCatalogFileForWriting), _scanParams.CatalogFile));
 
                 //the third param is the path to the json file with the scan settings

@@ -23,7 +23,7 @@ namespace jalriRen
             CancelledByUser,     // прервали работу пользователем
             WindowsShutDown,     // пришел сигнал от ОС для выключения ПК
             UnhandledException,  // поймали исключение, которое отловить по-умолчанию не получилось. Попытка залогировать произошедшее
-            SuccessfulCompletion, // the run ended well
+            SuccessfulCompletion // the run ended well
         }
         public enum TransactActions
         {

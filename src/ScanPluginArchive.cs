@@ -744,11 +744,6 @@ namespace jalriRen
                     }
                     UpdateFolderSizes(treeItemRoot, true, scanParam);
                     item.CatalogType = 100;
-                    // The archive's comment, by the same rule as the grabber's comment record.
-                    if (!string.IsNullOrEmpty(zipFile.Comment) || (scanParam.IsSync && !scanParam.KeepCommentsOnSync))
-                    {
-                        item.SetValue(ShItemProps.KeySummaryComment, zipFile.Comment);
-                    }
                     return true;
                 }
             }

@@ -15,20 +15,14 @@ namespace jalriRen
         public abstract bool ProcessFile(string path, PropertyList item, ulong idItem, ulong idParent, ScanParams scanParams);
 
         /// <summary>
-        /// Keeps the ';'-separated extensions of an option, trimmed and in lower case, with their
-        /// dot; empty entries are dropped.
+        /// Keeps the ';'-separated extensions of an option, trimmed and in lower case.
         /// </summary>
         protected void ParseTheExtensionsList(string list)
         {
             _extensions.Clear();
-            foreach (var oneExt in (list ?? string.Empty).Split(';'))
+            foreach (var oneExt in list.Split(';'))
             {
-                var normalizedExt = oneExt.Trim().ToLowerInvariant();
-                if (string.IsNullOrEmpty(normalizedExt))
-                {
-                    continue;
-                }
-                _extensions.Add(normalizedExt[0] == '.' ? normalizedExt : "." + normalizedExt);
+                _extensions.Add(oneExt.Trim().ToLowerInvariant());
             }
         }
 

@@ -11,7 +11,7 @@ namespace jalriRen
     /// </summary>
     internal class ScanPluginHtml : ScanPluginBase
     {
-        private static readonly Regex TitleRegex = new Regex(@"<title[^>]*>(.*?)</title>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex _titleRegex = new Regex(@"<title[^>]*>(.*?)</title>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
         /// <summary>
         /// Gets default extensions handled by this plugin.
@@ -57,7 +57,7 @@ namespace jalriRen
         {
             try
             {
-                var match = TitleRegex.Match(File.ReadAllText(path));
+                var match = _titleRegex.Match(File.ReadAllText(path));
                 if (match.Success)
                 {
                     return Regex.Replace(WebUtility.HtmlDecode(match.Groups[1].Value), @"\s+", " ").Trim();

@@ -38,9 +38,9 @@ namespace jalriRen.Tests
             MakeZip(path, "hello!", "file note");
             var scanParams = _catalog.OpenParams();
             var id = AddArchive(scanParams, path);
-            Assert.True(RunPlugins(scanParams, path, id));
+            Assert.True(TestCatalog.RunPlugins(scanParams, path, scanParams.Database.LoadItem(id), id));
             scanParams.Database.CloseDatabase();
-            Assert.Equal(new object[] { 100L, "zip note" }, _catalog.Query("select itype, comments from w3_items where id = @p0", id)[0]);
+            Assert.Equal(100L, _catalog.Scalar("select itype from w3_items where id = @p0", id));
             var top = Children(id);
             Assert.Equal(new[] { "a", "top.txt" }, top.Keys);
             Assert.Equal(new object[] { 200L, 16L, "" }, top["a"]);
@@ -55,7 +55,7 @@ namespace jalriRen.Tests
             scanParams = _catalog.OpenParams();
             scanParams.IsSync = true;
             scanParams.KeepCommentsOnSync = true;
-            Assert.True(RunPlugins(scanParams, path, id));
+            Assert.True(TestCatalog.RunPlugins(scanParams, path, scanParams.Database.LoadItem(id), id));
             scanParams.Database.CloseDatabase();
             Assert.Empty(scanParams.SyncItemsAdded);
             Assert.Equal(count, _catalog.Scalar("select count(*) from w3_items"));
@@ -78,7 +78,7 @@ namespace jalriRen.Tests
             sevenZip.WaitForExit();
             var scanParams = _catalog.OpenParams();
             var id = AddArchive(scanParams, path);
-            Assert.True(RunPlugins(scanParams, path, id));
+            Assert.True(TestCatalog.RunPlugins(scanParams, path, scanParams.Database.LoadItem(id), id));
             scanParams.Database.CloseDatabase();
             Assert.Equal(100L, _catalog.Scalar("select itype from w3_items where id = @p0", id));
             var top = Children(id);
@@ -98,7 +98,7 @@ namespace jalriRen.Tests
             var path = _catalog.MakeFile("bad.zip", "not an archive");
             var scanParams = _catalog.OpenParams();
             var id = AddArchive(scanParams, path);
-            Assert.False(RunPlugins(scanParams, path, id));
+            Assert.False(TestCatalog.RunPlugins(scanParams, path, scanParams.Database.LoadItem(id), id));
             scanParams.Database.CloseDatabase();
             Assert.Equal(1L, _catalog.Scalar("select itype from w3_items where id = @p0", id));
             Assert.Empty(Children(id));
@@ -136,7 +136,6 @@ namespace jalriRen.Tests
                 zip.AddEntry("a/b/x.txt", Encoding.ASCII.GetBytes(x)).Comment = xComment;
                 zip.AddEntry("a/y.txt", Encoding.ASCII.GetBytes("0123456789"));
                 zip.AddEntry("top.txt", Encoding.ASCII.GetBytes("top"));
-                zip.Comment = "zip note";
                 zip.Save(path);
             }
         }
@@ -166,15 +165,6 @@ namespace jalriRen.Tests
         private static ulong AddArchive(ScanParams scanParams, string path)
         {
             return scanParams.Database.AddItem(NewItem(Path.GetFileName(path)), 1, 1);
-        }
-
-        /// <summary>Runs the plugins on the archive's item as the scanner does, and saves the item.</summary>
-        private static bool RunPlugins(ScanParams scanParams, string path, ulong id)
-        {
-            var item = scanParams.Database.LoadItem(id);
-            var result = new ScanPluginBunch().ProcessFile(path, item, id, 1, scanParams);
-            scanParams.Database.UpdateItem(item);
-            return result;
         }
 
         private ulong Id(string name)

@@ -103,9 +103,23 @@ namespace jalriRen.Tests
         public void TheLogOfARunThatEndedWellIsDeleted()
         {
             var settings = _catalog.MakeFile("settings.json", "{\"Command\":\"scan\",\"PathToScan\":\"" + _catalog.Folder.Replace("\\", "\\\\") + "\"}");
-            using (var process = Start(_catalog.CatalogFile, settings))
+            using (var key = Registry.CurrentUser.CreateSubKey(SubKey))
             {
-                Assert.True(process.WaitForExit(60000));
+                // every message of the run goes to the log
+                key.SetValue("Scanning.DebugLog.Level", (int)Logger.Levels.DebugMessage);
+                key.Flush();
+            }
+            using (var watcher = new FileSystemWatcher(_appData, "*.log"))
+            {
+                var written = false;
+                watcher.Created += (sender, e) => written = true;
+                watcher.EnableRaisingEvents = true;
+                using (var process = Start(_catalog.CatalogFile, settings))
+                {
+                    Assert.True(process.WaitForExit(60000));
+                }
+                Thread.Sleep(500);
+                Assert.True(written, "no log was written");
             }
             Assert.Equal(1L, _catalog.Scalar("select count(*) from w3_volumes"));
             Assert.Empty(Directory.GetFiles(_appData, "*.log"));

@@ -104,8 +104,7 @@ namespace jalriRen.Tests
         }
 
         /// <summary>
-        /// Adds an item for the file below the collection, runs the enabled plugins on it as the
-        /// scanner does, and saves it.
+        /// Adds an item for the file below the collection and runs the enabled plugins on it.
         /// </summary>
         public static bool RunPlugins(ScanParams scanParams, string path, out ulong id, string comment = null)
         {
@@ -118,8 +117,19 @@ namespace jalriRen.Tests
                 item.SetValue(PropertyID.sComment, comment);
             }
             id = scanParams.Database.AddItem(item, 1, 1);
+            return RunPlugins(scanParams, path, item, id);
+        }
+
+        /// <summary>
+        /// Runs the enabled plugins on an item as the scanner does: it is saved when one handled it.
+        /// </summary>
+        public static bool RunPlugins(ScanParams scanParams, string path, PropertyList item, ulong id)
+        {
             var result = new ScanPluginBunch().ProcessFile(path, item, id, 1, scanParams);
-            scanParams.Database.UpdateItem(item);
+            if (result)
+            {
+                scanParams.Database.UpdateItem(id, item);
+            }
             return result;
         }
 

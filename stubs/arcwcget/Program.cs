@@ -18,14 +18,14 @@ using SharpCompress.Archives.Zip;
 internal static class Program
 {
     // Field codes, as ShItemProps and w3Consts number them.
-    private const int FieldCatalogId = 9000;
-    private const int FieldComment = 2;
-    private const int FieldDateModified = 3000;
-    private const int FieldDateCreated = 3001;
-    private const int FieldSize = 3002;
-    private const int FieldCrc32 = 3010;
-    private const int FieldPath = 3011;
-    private const int FieldIsFolder = 9011;
+    private const int kFieldCatalogId = 9000;
+    private const int kFieldComment = 2;
+    private const int kFieldDateModified = 3000;
+    private const int kFieldDateCreated = 3001;
+    private const int kFieldSize = 3002;
+    private const int kFieldCrc32 = 3010;
+    private const int kFieldPath = 3011;
+    private const int kFieldIsFolder = 9011;
 
     private static int Main(string[] args)
     {
@@ -67,18 +67,18 @@ internal static class Program
                     // entry tells the plugin that nothing was listed.
                     if (first)
                     {
-                        WriteField(file, FieldCatalogId, "1");
-                        WriteField(file, FieldComment, archive is ZipArchive ? ReadZipComment(path) : string.Empty);
+                        WriteField(file, kFieldCatalogId, "1");
+                        WriteField(file, kFieldComment, archive is ZipArchive ? ReadZipComment(path) : string.Empty);
                         file.Write(0);
                         first = false;
                     }
-                    WriteField(file, FieldPath, entry.Key);
-                    WriteField(file, FieldSize, entry.Size.ToString(CultureInfo.InvariantCulture));
-                    WriteField(file, FieldDateModified, ToDbString(entry.LastModifiedTime));
-                    WriteField(file, FieldDateCreated, ToDbString(entry.CreatedTime));
-                    WriteField(file, FieldCrc32, entry.Crc != 0 ? $"{(uint) entry.Crc:x8}" : string.Empty);
-                    WriteField(file, FieldIsFolder, entry.IsDirectory ? "1" : "0");
-                    WriteField(file, FieldComment, (entry as ZipArchiveEntry)?.Comment);
+                    WriteField(file, kFieldPath, entry.Key);
+                    WriteField(file, kFieldSize, entry.Size.ToString(CultureInfo.InvariantCulture));
+                    WriteField(file, kFieldDateModified, ToDbString(entry.LastModifiedTime));
+                    WriteField(file, kFieldDateCreated, ToDbString(entry.CreatedTime));
+                    WriteField(file, kFieldCrc32, entry.Crc != 0 ? $"{(uint) entry.Crc:x8}" : string.Empty);
+                    WriteField(file, kFieldIsFolder, entry.IsDirectory ? "1" : "0");
+                    WriteField(file, kFieldComment, (entry as ZipArchiveEntry)?.Comment);
                     file.Write(0);
                 }
             }

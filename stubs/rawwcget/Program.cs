@@ -1,8 +1,8 @@
 // rawwcget: a stand-in for the RAW helper that ScanPluginRaw runs beside jalriRen.exe, which is
 // not part of this program. It reads a TIFF-based RAW file (DNG, NEF, CR2, ARW, ORF, PEF, TIFF)
-// with MetadataExtractor, saves its largest embedded JPEG preview and its XMP packet to temp files,
-// writes the camera fields under the catalogue's field codes to a JSON file in the temp folder and
-// prints {"7002":"<that file's name>"}. A file it cannot read gives a line starting with E.
+// with MetadataExtractor, saves its largest embedded JPEG preview to a temp file, writes the
+// camera fields under the catalogue's field codes to a JSON file in the temp folder and prints
+// {"7002":"<that file's name>"}. A file it cannot read gives a line starting with E.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -14,28 +14,24 @@ using System.Text;
 using System.Web.Script.Serialization;
 using MetadataExtractor;
 using MetadataExtractor.Formats.Exif;
-using MetadataExtractor.Formats.Xmp;
-using XmpCore;
-using XmpCore.Options;
 
 internal static class Program
 {
     // field codes of the catalogue (PropertyID)
-    private const int Comment = 2;
-    private const int Make = 5000;
-    private const int Model = 5001;
-    private const int UserComment = 5002;
-    private const int Width = 5004;
-    private const int Height = 5005;
-    private const int Orientation = 5006;
-    private const int Flash = 5007;
-    private const int IsoSpeed = 5013;
-    private const int FocalLength = 5015;
-    private const int FNumber = 5017;
-    private const int DateTaken = 5028;
+    private const int kComment = 2;
+    private const int kMake = 5000;
+    private const int kModel = 5001;
+    private const int kUserComment = 5002;
+    private const int kWidth = 5004;
+    private const int kHeight = 5005;
+    private const int kOrientation = 5006;
+    private const int kFlash = 5007;
+    private const int kIsoSpeed = 5013;
+    private const int kFocalLength = 5015;
+    private const int kFNumber = 5017;
+    private const int kDateTaken = 5028;
     // the temp file: the JSON file's name in the printed line, the preview's full path in the file
-    private const int TempFile = 7002;
-    private const int XmpFile = 7003;
+    private const int kRawTempFileField = 7002;
 
     private static int Main(string[] args)
     {
@@ -71,34 +67,26 @@ internal static class Program
             }
 
             var fields = new Dictionary<string, string>();
-            Put(fields, Make, Text(exif, ExifDirectoryBase.TagMake));
-            Put(fields, Model, Text(exif, ExifDirectoryBase.TagModel));
-            Put(fields, UserComment, exif.Where(d => d.ContainsTag(ExifDirectoryBase.TagUserComment)).Select(d => d.GetDescription(ExifDirectoryBase.TagUserComment)).FirstOrDefault());
-            Put(fields, Comment, Text(exif, ExifDirectoryBase.TagImageDescription));
-            Put(fields, Flash, Text(exif, ExifDirectoryBase.TagFlash));
-            Put(fields, FocalLength, Text(exif, ExifDirectoryBase.TagFocalLength));
-            Put(fields, IsoSpeed, Text(exif, ExifDirectoryBase.TagIsoEquivalent));
-            Put(fields, FNumber, Text(exif, ExifDirectoryBase.TagFNumber));
-            Put(fields, Orientation, Text(exif, ExifDirectoryBase.TagOrientation));
+            Put(fields, kMake, Text(exif, ExifDirectoryBase.TagMake));
+            Put(fields, kModel, Text(exif, ExifDirectoryBase.TagModel));
+            Put(fields, kUserComment, exif.Where(d => d.ContainsTag(ExifDirectoryBase.TagUserComment)).Select(d => d.GetDescription(ExifDirectoryBase.TagUserComment)).FirstOrDefault());
+            Put(fields, kComment, Text(exif, ExifDirectoryBase.TagImageDescription));
+            Put(fields, kFlash, Text(exif, ExifDirectoryBase.TagFlash));
+            Put(fields, kFocalLength, Text(exif, ExifDirectoryBase.TagFocalLength));
+            Put(fields, kIsoSpeed, Text(exif, ExifDirectoryBase.TagIsoEquivalent));
+            Put(fields, kFNumber, Text(exif, ExifDirectoryBase.TagFNumber));
+            Put(fields, kOrientation, Text(exif, ExifDirectoryBase.TagOrientation));
             // the raw image is the largest one the file describes; the previews are smaller
-            Put(fields, Width, Largest(exif, ExifDirectoryBase.TagImageWidth, ExifDirectoryBase.TagExifImageWidth));
-            Put(fields, Height, Largest(exif, ExifDirectoryBase.TagImageHeight, ExifDirectoryBase.TagExifImageHeight));
+            Put(fields, kWidth, Largest(exif, ExifDirectoryBase.TagImageWidth, ExifDirectoryBase.TagExifImageWidth));
+            Put(fields, kHeight, Largest(exif, ExifDirectoryBase.TagImageHeight, ExifDirectoryBase.TagExifImageHeight));
             foreach (var directory in exif)
             {
                 if (directory.TryGetDateTime(ExifDirectoryBase.TagDateTimeOriginal, out var taken))
                 {
                     // as the catalogue writes dates (StringConverter.ToDbString)
-                    Put(fields, DateTaken, taken.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
+                    Put(fields, kDateTaken, taken.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
                     break;
                 }
-            }
-
-            var xmp = directories.OfType<XmpDirectory>().FirstOrDefault(d => d.XmpMeta != null);
-            if (xmp != null)
-            {
-                var xmpFile = NewTempFile(".xmp");
-                File.WriteAllText(xmpFile, XmpMetaFactory.SerializeToString(xmp.XmpMeta, new SerializeOptions()), new UTF8Encoding(false));
-                Put(fields, XmpFile, xmpFile);
             }
 
             var preview = LargestPreview(path, exif);
@@ -106,13 +94,13 @@ internal static class Program
             {
                 var previewFile = NewTempFile(".jpg");
                 File.WriteAllBytes(previewFile, preview);
-                Put(fields, TempFile, previewFile);
+                Put(fields, kRawTempFileField, previewFile);
             }
 
             var serializer = new JavaScriptSerializer();
             var jsonFile = NewTempFile(".json");
             File.WriteAllText(jsonFile, serializer.Serialize(fields), new UTF8Encoding(false));
-            Console.WriteLine(serializer.Serialize(new Dictionary<string, string> { { TempFile.ToString(CultureInfo.InvariantCulture), Path.GetFileName(jsonFile) } }));
+            Console.WriteLine(serializer.Serialize(new Dictionary<string, string> { { kRawTempFileField.ToString(CultureInfo.InvariantCulture), Path.GetFileName(jsonFile) } }));
             return 0;
         }
         catch (Exception ex)

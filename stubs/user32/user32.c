@@ -5,7 +5,6 @@
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
-#include <wchar.h>
 
 static char **names;
 static unsigned count;
@@ -20,19 +19,6 @@ static unsigned register_name(const char *name)
     return 0xC000 + count++;
 }
 
-/* CharSet.Auto marshals as UTF-8 under Mono; the wide form takes UTF-16 from Windows-style callers. */
 unsigned RegisterWindowMessage(const char *name) { return register_name(name ? name : ""); }
-unsigned RegisterWindowMessageA(const char *name) { return register_name(name ? name : ""); }
-unsigned RegisterWindowMessageW(const uint16_t *name)
-{
-    char buf[1024];
-    size_t n = 0;
-    while (name && name[n] && n < sizeof buf - 1) { buf[n] = (char)name[n]; n++; }
-    buf[n] = 0;
-    return register_name(buf);
-}
-
 intptr_t SendMessage(void *hwnd, int msg, intptr_t wparam, intptr_t lparam) { return 0; }
-intptr_t SendMessageW(void *hwnd, int msg, intptr_t wparam, intptr_t lparam) { return 0; }
 int SetWindowLong(void *hwnd, int index, int value) { return 0; }
-int SetWindowLongW(void *hwnd, int index, int value) { return 0; }
