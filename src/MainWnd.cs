@@ -213,8 +213,16 @@ namespace jalriRen
                 var imageResized = ResizeImage(image, picThumb.Width, picThumb.Height);
                 try
                 {
+                    // The picture shown before is released, and so is the scanner's copy once it
+                    // was scaled down.
                     if (imageResized != null)
+                    {
+                        var shown = picThumb.Image;
                         picThumb.Image = imageResized;
+                        shown?.Dispose();
+                    }
+                    if (imageResized != image)
+                        image?.Dispose();
                 }
                 catch (Exception)
                 {
@@ -312,6 +320,7 @@ namespace jalriRen
 
             var dlg = new DlgSuspendOrStopScan(BackColor, btnStop.BackColor, _scanParams.Translation, _scanParams.IsSync);
             var res = dlg.ShowDialog(this);
+            dlg.Dispose();
             // Yes keeps what was scanned so far (Commit) and No discards it (Rollback). Any other
             // result leaves the scan running.
             if (DialogResult.Yes == res)

@@ -23,10 +23,11 @@ namespace jalriRen
             try
             {
                 // The previous picture is released before a new one replaces it; a failed load
-                // leaves the field pointing at the disposed image.
+                // leaves no picture.
                 if (_picture != null)
                 {
                     _picture.Dispose();
+                    _picture = null;
                 }
                 // The shell already returns a picture at the thumbnail size, so it is only cloned,
                 // not scaled again.
@@ -76,6 +77,9 @@ namespace jalriRen
             }
             try
             {
+                // The previous picture is released before a new one replaces it.
+                _picture?.Dispose();
+                _picture = null;
                 if (makeThumbnail)
                 {
                     // The original size is recorded before any scaling so the catalog can keep the

@@ -143,6 +143,11 @@ namespace jalriRen
                     process.BeginErrorReadLine();
                     Logger.WriteLine("ProcessArchive: started to wait for miwcget", Logger.Levels.DebugMessage);
                     wasCompleted = process.WaitForExit(timeout);
+                    if (wasCompleted)
+                    {
+                        // The wait without a limit returns once the output has been read to its end.
+                        process.WaitForExit();
+                    }
                     Logger.WriteLine($"ProcessArchive: completed - {wasCompleted}", Logger.Levels.DebugMessage);
                     // On timeout the child is still running. It is killed here so it does not
                     // outlive the scan and keep the archive open.
@@ -486,13 +491,19 @@ namespace jalriRen
             var lastFolderPath = string.Empty;
             if (crumbs.Length > 1)
             {
-                lastFolderPath = CombinePath(crumbs, crumbs.Length - 1);
+                // the folder the entry is in, without the entry's own name
+                lastFolderPath = CombinePath(crumbs, crumbs.Length - 2);
             }
             var currentFolderstore = treeItemRoot;
             // A miss sets currentFolderstore to null, so it is reset to the root below before
             // walking the crumbs.
             var found = _pathToFolderDictionary.TryGetValue(lastFolderPath, out currentFolderstore);
             var name = crumbs[crumbs.Length - 1];
+            // In a known folder an empty or already listed name is skipped, as the walk below skips it.
+            if (found && (string.IsNullOrEmpty(name) || currentFolderstore.findChildByName(name) != null))
+            {
+                return;
+            }
             // if the group of folders doesn't exist then we make!
             if (!found)
             {
@@ -575,7 +586,6 @@ namespace jalriRen
             {
                 ritem = scanParams.Database.LoadItem(id);
                 scanParams.SyncItemsTouched.Add(id);
-                scanParams.SyncItemsUpdated.Add(id);
             }
             if (id == 0)
             {
@@ -764,7 +774,7 @@ namespace jalriRen
             foreach (var value in scanParams.Database.ListChildsStrict(isParentStrict, false))
             {
                 var item = scanParams.Database.LoadItem(value);
-                var sameName = string.Compare(name, item.GetValue(3003),
+                var sameName = string.Compare(name, item?.GetValue(3003),
                     StringComparison.CurrentCultureIgnoreCase);
                 if (sameName == 0)
                 {

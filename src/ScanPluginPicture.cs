@@ -252,7 +252,7 @@ namespace jalriRen
                     exifIsDiscovered = GrabExifProperty(reader, ExifTags.Compression, PropertyID.PictCompression, item) || exifIsDiscovered;
                     exifIsDiscovered = GrabExifProperty(reader, ExifTags.FocalLength, PropertyID.PictFocalLength, item) || exifIsDiscovered;
                     exifIsDiscovered = GrabExifProperty(reader, ExifTags.ExposureTime, PropertyID.PictExposureTime, item) || exifIsDiscovered;
-                    exifIsDiscovered = GrabExifProperty(reader, ExifTags.ApertureValue, PropertyID.PictFNumber, item) || exifIsDiscovered;
+                    exifIsDiscovered = GrabExifProperty(reader, ExifTags.FNumber, PropertyID.PictFNumber, item) || exifIsDiscovered;
                     exifIsDiscovered = GrabExifProperty(reader, ExifTags.SubjectDistance, PropertyID.PictSubjectDistance, item) || exifIsDiscovered;
                     exifIsDiscovered = GrabExifProperty(reader, ExifTags.ExposureBiasValue, PropertyID.PictExposureBiasValue, item) || exifIsDiscovered;
                     exifIsDiscovered = GrabExifProperty(reader, ExifTags.FocalPlaneXResolution, PropertyID.PictFocalPlaneXRes, item) || exifIsDiscovered;

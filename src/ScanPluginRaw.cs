@@ -95,6 +95,11 @@ namespace jalriRen
 
                     Logger.WriteLine("RawModule: started to wait for miwcget", Logger.Levels.DebugMessage);
                     hasExited = process.WaitForExit(timeoutMs);
+                    if (hasExited)
+                    {
+                        // The wait without a limit returns once the output has been read to its end.
+                        process.WaitForExit();
+                    }
                     Logger.WriteLine($"RawModule: completed - {hasExited}", Logger.Levels.DebugMessage);
 
                     // HasExited is checked instead of the wait result, so a process that exits
@@ -165,33 +170,35 @@ namespace jalriRen
                         tempXmpFile = string.Empty;
                     }
 
-                    // A file name from the temp field is used as-is, while the JSON side file has
-                    // the temp folder prepended.
+                    // The picture's file name in the temp field is relative to the temp folder, as
+                    // the JSON side file's is.
                     tempPicFile = json.Get(kRawTempFileField);
                     var picLoaded = false;
-                    var pic = new PictureHelper();
-                    if (!string.IsNullOrEmpty(tempPicFile))
+                    using (var pic = new PictureHelper())
                     {
-                        picLoaded = pic.LoadFromFile(tempPicFile, true);
-                        File.Delete(tempPicFile);
-                        tempPicFile = string.Empty;
-                    }
-                    else
-                    {
-                        // With no temp picture file, the preview must come as base64 in the JSON.
-                        // Missing or invalid data throws, which is caught and logged below.
-                        using (var stream = new MemoryStream(Convert.FromBase64String(json.Get(PropertyID.RawBlobPicture))))
+                        if (!string.IsNullOrEmpty(tempPicFile))
                         {
-                            picLoaded = pic.LoadFromStream(stream, true);
+                            tempPicFile = Path.GetTempPath() + tempPicFile;
+                            picLoaded = pic.LoadFromFile(tempPicFile, true);
+                            File.Delete(tempPicFile);
+                            tempPicFile = string.Empty;
+                        }
+                        else
+                        {
+                            // With no temp picture file, the preview must come as base64 in the JSON.
+                            // Missing or invalid data throws, which is caught and logged below.
+                            using (var stream = new MemoryStream(Convert.FromBase64String(json.Get(PropertyID.RawBlobPicture))))
+                            {
+                                picLoaded = pic.LoadFromStream(stream, true);
+                            }
+                        }
+                        if(picLoaded && pic.SavePictureToDb(idItem, item, scanParam.Database))
+                        {
+                            item.CatalogType = (int)CatalogCategory.Raws;
+                            scanParam.IncrementPictures();
+                            scanParam.SetLastThumbnail(pic.GetImage(), path);
                         }
                     }
-                    if(picLoaded && pic.SavePictureToDb(idItem, item, scanParam.Database))
-                    {
-                        item.CatalogType = (int)CatalogCategory.Raws;
-                        scanParam.IncrementPictures();
-                        scanParam.SetLastThumbnail(pic.GetImage(), path);
-                    }
-                    pic.Dispose();
 
                     // Returns true even when no preview was saved, because the metadata fields
                     // were still filled.

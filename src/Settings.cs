@@ -94,19 +94,19 @@ namespace jalriRen
         }
 
         /// <summary>
-        /// Registry.GetValue returns the default when the value is missing. The cast throws if the
+        /// Registry.GetValue returns the default when the value is missing, and null when the key
+        /// itself is missing (a first run), which gives the default too. The cast throws if the
         /// stored value is not a DWORD, and the exception escapes the static constructor.
         /// </summary>
         public static int LoadInt(string key, int defValue)
         {
-            return (int)Registry.GetValue(kUserRoot, key, defValue);
+            return (int)(Registry.GetValue(kUserRoot, key, defValue) ?? defValue);
         }
 
         public static string LoadString(string key, string defValue)
         {
-            // The default is used only when the value is missing. Registry.GetValue returns null
-            // if the key itself does not exist, so the cast then yields null.
-            return (string)Registry.GetValue(kUserRoot, key, defValue);
+            // The default is used when the value or the key itself does not exist.
+            return (string)(Registry.GetValue(kUserRoot, key, defValue) ?? defValue);
         }
         
         public static bool LoadBoolFromInt(string key, bool defValue)
@@ -194,8 +194,7 @@ namespace jalriRen
             ScanTextLimitSize = LoadInt("Scanning.ScanPlugin.Text.LimitSize", 255);
             ScanTextExtensions = LoadString("Scanning.ScanPlugin.Text.Ext", ScanPluginText.DefaultExtensions);
 
-            // This reads the Id3 enable key, so the HTML setting follows the Id3 value.
-            ScanHtmlEnable = LoadBoolFromInt("Scanning.ScanPlugin.Id3.Enable", true);
+            ScanHtmlEnable = LoadBoolFromInt("Scanning.ScanPlugin.Html.Enable", true);
             ScanHtmlExtensions = LoadString("Scanning.ScanPlugin.Html.Ext", ScanPluginHtml.DefaultExtensions);
 
             ScanEbookEnable = LoadBoolFromInt("Scanning.ScanPlugin.EbookInfo", true);

@@ -105,7 +105,7 @@ namespace jalriRen.Tests
         }
 
         [Fact]
-        public void AResultFileCutShortKeepsItsWholeRecords()
+        public void AResultFileListsEachFolderOnceAndKeepsItsWholeRecordsWhenCutShort()
         {
             var path = Path.Combine(_catalog.Folder, "result.dat");
             using (var file = new BinaryWriter(File.Create(path)))
@@ -113,6 +113,9 @@ namespace jalriRen.Tests
                 file.Write(0);
                 WriteRecord(file, 9000, "1", 2, "archive note");
                 WriteRecord(file, 3011, "d/whole.txt", 3002, "5");
+                // a folder listed after its files
+                WriteRecord(file, 3011, "d\\e\\x.txt", 3002, "2");
+                WriteRecord(file, 3011, "d\\e", 9011, "1");
                 file.Write(3011);
                 file.Write(9);
                 file.Write(Encoding.Unicode.GetBytes("d/cu"));
@@ -125,8 +128,9 @@ namespace jalriRen.Tests
             scanParams.Database.UpdateItem(item);
             scanParams.Database.CloseDatabase();
             Assert.Equal("archive note", _catalog.Scalar("select comments from w3_items where id = @p0", id));
-            Assert.Equal(new object[] { 200L, 5L, "" }, Children(id)["d"]);
-            Assert.Equal(new[] { "whole.txt" }, Children(Id("d")).Keys);
+            Assert.Equal(new object[] { 200L, 7L, "" }, Children(id)["d"]);
+            Assert.Equal(new[] { "e", "whole.txt" }, Children(Id("d")).Keys);
+            Assert.Equal(new[] { "x.txt" }, Children(Id("e")).Keys);
         }
 
         private static void MakeZip(string path, string x, string xComment)

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Threading.Tasks;
+using jalriRen.FFmpeg;
 using jalriRen.pellaNix;
 using Xunit;
 
@@ -65,6 +67,24 @@ namespace jalriRen.Tests
                 Assert.Equal(6L, catalog.Scalar("select itype from w3_items where id = @p0", id));
                 Assert.Equal(1, scanParams.Videos);
                 Assert.Equal(1L, catalog.Scalar("select count(*) from w3_picture where id_item = @p0", id));
+            }
+        }
+
+        [Fact]
+        public async Task FrameGrabFailsWhenFfmpegFailsOrStalls()
+        {
+            Settings.ScanPluginTimeoutEnabled = true;
+            Settings.ScanPluginTimeout = 1;
+            using (var catalog = new TestCatalog())
+            {
+                var frame = Path.Combine(catalog.Folder, "frame.png");
+                Assert.False(new FFmpegTools(Path.Combine(catalog.Folder, "none.mp4")).SaveScreenshot(frame, 0));
+                // ffmpeg waits on a named pipe that nothing writes to
+                var pipe = Path.Combine(catalog.Folder, "stalled.mp4");
+                TestProgram.Run("mkfifo", "\"" + pipe + "\"").WaitForExit();
+                var grab = Task.Run(() => new FFmpegTools(pipe).SaveScreenshot(frame, 0));
+                Assert.Same(grab, await Task.WhenAny(grab, Task.Delay(30000)));
+                Assert.False(await grab);
             }
         }
 

@@ -5,6 +5,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Reflection;
 using jalriRen.pellaNix;
+using Microsoft.Win32;
 using Xunit;
 
 namespace jalriRen.Tests
@@ -63,15 +64,15 @@ namespace jalriRen.Tests
             var jpeg = Picture("photo.jpg", 640, 480, ImageFormat.Jpeg);
             var thumb = Picture("thumb.jpg", 160, 120, ImageFormat.Jpeg);
             var exiftool = Process.Start(new ProcessStartInfo("exiftool", "-q -overwrite_original -Make=Acme -Model=Snap1 "
-                + "\"-DateTimeOriginal=2021:05:04 10:20:30\" -ExposureTime=1/250 \"-ThumbnailImage<=" + thumb + "\" \"" + jpeg + "\"")
+                + "\"-DateTimeOriginal=2021:05:04 10:20:30\" -ExposureTime=1/250 -FNumber=2.8 -ApertureValue=2.8 \"-ThumbnailImage<=" + thumb + "\" \"" + jpeg + "\"")
                 { UseShellExecute = false });
             exiftool.WaitForExit();
             Assert.Equal(0, exiftool.ExitCode);
 
             Assert.True(Scan(jpeg, out var id));
 
-            var exif = _catalog.Query("select camera_make, camera_model, date_taken, exposure_time from w3_exifInfo where id_item = @p0", id)[0];
-            Assert.Equal(new object[] { "Acme", "Snap1", "2021-05-04 10:20:30", "0.004 (1/250)" }, exif);
+            var exif = _catalog.Query("select camera_make, camera_model, date_taken, exposure_time, aperture_number from w3_exifInfo where id_item = @p0", id)[0];
+            Assert.Equal(new object[] { "Acme", "Snap1", "2021-05-04 10:20:30", "0.004 (1/250)", "2.8 (14/5)" }, exif);
             Assert.Equal(File.ReadAllBytes(thumb), _catalog.Scalar("select data from w3_picture where id_item = @p0", id));
             Assert.Equal((long)CatalogCategory.Pictures, _catalog.Scalar("select itype from w3_items where id = @p0", id));
             Assert.Equal(new Size(160, 120), _scanParams.LastThumbnailImage.Size);
@@ -114,6 +115,25 @@ namespace jalriRen.Tests
             Assert.True(Scan(page, out var id));
 
             Assert.Equal("Fish & Chips", Comment(id));
+        }
+
+        [Fact]
+        public void HtmlScanningTakesItsOwnOptionNotId3s()
+        {
+            var key = (string)typeof(Settings).GetField("kUserRoot", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Registry.SetValue(key, "Scanning.ScanPlugin.Id3.Enable", 0);
+            try
+            {
+                typeof(Settings).GetMethod("LoadSettings", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            }
+            finally
+            {
+                Registry.CurrentUser.OpenSubKey(key.Substring(key.IndexOf('\\') + 1), true).DeleteValue("Scanning.ScanPlugin.Id3.Enable");
+            }
+
+            Assert.True(Scan(_catalog.MakeFile("page.htm", "<title>Still read</title>"), out var id));
+
+            Assert.Equal("Still read", Comment(id));
         }
 
         [Fact]

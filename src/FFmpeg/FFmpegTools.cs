@@ -83,7 +83,8 @@ namespace jalriRen.FFmpeg
 
                 StringBuilder sbOut = new StringBuilder();
                 StringBuilder sbErr = new StringBuilder();
-                int mTimeout = int.MaxValue;
+                // The plugins' timeout for outside programs, in seconds as the other helpers take it.
+                int mTimeout = Settings.ScanPluginTimeoutEnabled ? Settings.ScanPluginTimeout * 1000 : int.MaxValue;
 
                 using (Process process = new Process())
                 {
@@ -128,8 +129,9 @@ namespace jalriRen.FFmpeg
                         process.Kill();
                     }
 
+                    // The result says whether ffmpeg exited within the wait and without an error.
+                    result = result && process.ExitCode == 0;
                     process.Close();
-                    // The result says only whether the process exited within the wait.
                     return result;
                 }
             }

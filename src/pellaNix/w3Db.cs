@@ -145,25 +145,28 @@ namespace jalriRen.pellaNix
 			{
 				// A separate local connection is used here. _db is not touched, so an open
 				// catalogue stays open while a new one is created.
-				var db = new SQLiteConnection(string.Format("Data Source={0};Version=3;", filename));
-				db.Open();
-				var transStart = new SQLiteCommand(w3SqlQueries.transactionStart(), db);
-				var transCommit = new SQLiteCommand(w3SqlQueries.transactionCommit(), db);
-				var transRollback = new SQLiteCommand(w3SqlQueries.transactionRollback(), db);
-				// The schema script and the root items run inside one transaction, so a failed
-				// root-item insert leaves no half-built tables.
-				transStart.ExecuteNonQuery();
-				var cr = new SQLiteCommand(jalriRen.Properties.Resources.w3CreateScript, db);
-				cr.ExecuteNonQuery();
-				// If a root item cannot be written, the rollback undoes the schema as well. The
-				// exception then sends control to the catch, which returns false.
-				if (!CreateRootItems(db))
+				// The connection is closed on every way out, a failure included.
+				using (var db = new SQLiteConnection(string.Format("Data Source={0};Version=3;", filename)))
 				{
-					transRollback.ExecuteNonQuery();
-					throw new Exception("ERROR 63: Cannot update root items (Collection, Tags, Contacts, Locations)");
+					db.Open();
+					var transStart = new SQLiteCommand(w3SqlQueries.transactionStart(), db);
+					var transCommit = new SQLiteCommand(w3SqlQueries.transactionCommit(), db);
+					var transRollback = new SQLiteCommand(w3SqlQueries.transactionRollback(), db);
+					// The schema script and the root items run inside one transaction, so a failed
+					// root-item insert leaves no half-built tables.
+					transStart.ExecuteNonQuery();
+					var cr = new SQLiteCommand(jalriRen.Properties.Resources.w3CreateScript, db);
+					cr.ExecuteNonQuery();
+					// If a root item cannot be written, the rollback undoes the schema as well. The
+					// exception then sends control to the catch, which returns false.
+					if (!CreateRootItems(db))
+					{
+						transRollback.ExecuteNonQuery();
+						throw new Exception("ERROR 63: Cannot update root items (Collection, Tags, Contacts, Locations)");
+					}
+					transCommit.ExecuteNonQuery();
+					db.Close();
 				}
-				transCommit.ExecuteNonQuery();
-				db.Close();
 			}
 			catch (Exception ex)
 			{
@@ -566,7 +569,7 @@ namespace jalriRen.pellaNix
 				// recalculating size for real folders
 				parent = GetParentForItem(idFolder, w3SqlQueries.DbTables.tableDecent);
 				realParent = GetParentForItem(idFolder, w3SqlQueries.DbTables.tableStrict);
-				result = UpdateFolderSize(idFolder, w3SqlQueries.DbTables.tableDecent);
+				result = UpdateFolderSize(idFolder, w3SqlQueries.DbTables.tableStrict);
 			}
 			else
 			{
@@ -960,8 +963,8 @@ namespace jalriRen.pellaNix
 						continue;
 					}
 					// Each sibling is loaded through LoadItem, so the cache is used where
-					// possible. A sibling that fails to load returns null.
-					string childName = LoadItem(id).CommonName;
+					// possible. A sibling that fails to load returns null and has no name.
+					string childName = LoadItem(id)?.CommonName;
 					if (string.Compare(result, childName, StringComparison.CurrentCultureIgnoreCase) == 0)
 					{
 						// The suffix is always built from the original candidate, never from the
@@ -1253,10 +1256,12 @@ namespace jalriRen.pellaNix
 				var command = new SQLiteCommand(w3SqlQueries.findTag(), _db);
 				command.Parameters.Add(new SQLiteParameter("@tagName", tagName));
 				command.Parameters.Add(new SQLiteParameter("@type", CGlobals.TagFileType));
-				var reader = command.ExecuteReader();
-				if (reader.Read())
+				using (var reader = command.ExecuteReader())
 				{
-					return Convert.ToUInt64(reader.GetValue(0));
+					if (reader.Read())
+					{
+						return Convert.ToUInt64(reader.GetValue(0));
+					}
 				}
 			}
 			catch (Exception ex)

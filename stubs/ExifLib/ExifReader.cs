@@ -36,7 +36,7 @@ namespace ExifLib
         Compression = 0x0103,
         FocalLength = 0x920A,
         ExposureTime = 0x829A,
-        ApertureValue = 0x9202,
+        FNumber = 0x829D,
         SubjectDistance = 0x9206,
         ExposureBiasValue = 0x9204,
         FocalPlaneXResolution = 0xA20E,

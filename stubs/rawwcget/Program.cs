@@ -30,7 +30,7 @@ internal static class Program
     private const int kFocalLength = 5015;
     private const int kFNumber = 5017;
     private const int kDateTaken = 5028;
-    // the temp file: the JSON file's name in the printed line, the preview's full path in the file
+    // the temp file's name in the temp folder: the JSON file's in the printed line, the preview's in the file
     private const int kRawTempFileField = 7002;
 
     private static int Main(string[] args)
@@ -94,7 +94,7 @@ internal static class Program
             {
                 var previewFile = NewTempFile(".jpg");
                 File.WriteAllBytes(previewFile, preview);
-                Put(fields, kRawTempFileField, previewFile);
+                Put(fields, kRawTempFileField, Path.GetFileName(previewFile));
             }
 
             var serializer = new JavaScriptSerializer();
