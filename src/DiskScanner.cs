@@ -165,7 +165,7 @@ namespace jalriRen
             var rootInfo = _scanParams.IsFile ? (FileSystemInfo)new FileInfo(path) : new DirectoryInfo(path);
             var root = NewItem(rootInfo);
             root.AddVolumeInfo();
-            root.AddLocaionInfo();
+            root.AddLocationInfo();
             var name = rootInfo.Name;
             if (_scanParams.IsRoot)
             {

@@ -27,7 +27,7 @@ namespace jalriRen
             ParamHeight,
             ParamColor,
             ParamTranslation,
-            ParamCommnandsCount
+            ParamCommandsCount
         }
 
         private DiskScanner _diskScanner;

@@ -191,15 +191,15 @@ namespace jalriRen
                 {
                     ratio = 1;
                 }
-                var iThumWidth = Convert.ToInt32(iSrcWidth / ratio);
-                var iThumHeight = Convert.ToInt32(iSrcHeight / ratio);
+                var iThumbWidth = Convert.ToInt32(iSrcWidth / ratio);
+                var iThumbHeight = Convert.ToInt32(iSrcHeight / ratio);
                 // debug hack for img.save crash
-                if (iThumHeight <= 3)
-                    iThumHeight = 3;
-                if (iThumWidth <= 3)
-                    iThumWidth = 3;
+                if (iThumbHeight <= 3)
+                    iThumbHeight = 3;
+                if (iThumbWidth <= 3)
+                    iThumbWidth = 3;
                 // create image
-                Image ret = new Bitmap(src, iThumWidth, iThumHeight);
+                Image ret = new Bitmap(src, iThumbWidth, iThumbHeight);
                 // The rotation is applied after scaling, so width and height may swap for values 5
                 // to 8. Values outside 1 to 8 leave the picture unrotated.
                 switch (orientation)

@@ -19,7 +19,7 @@ namespace jalriRen
         public const int PictOrientation = w3Consts.W3_FIELD_EXIF_ORIENTATION;
         public const int PictFlash = w3Consts.W3_FIELD_EXIF_FLASH_USED;
         public const int PictColorSpace = w3Consts.W3_FIELD_EXIF_IS_COLOR;
-        public const int PictWhiteBalance = w3Consts.W3_FIELD_EXIF_WHITE_BALLANCE;
+        public const int PictWhiteBalance = w3Consts.W3_FIELD_EXIF_WHITE_BALANCE;
         public const int PictMeteringMode = w3Consts.W3_FIELD_EXIF_METERING_MODE;
         public const int PictExposureProgram = w3Consts.W3_FIELD_EXIF_EXPOSURE_PROG;
         public const int PictIsoSpeed = w3Consts.W3_FIELD_EXIF_ISO_EQUIVALENT;

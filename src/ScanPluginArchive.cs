@@ -42,7 +42,7 @@ namespace jalriRen
         /// Cached result of the helper exe lookup. It is set by CheckExeModule and shared by every
         /// instance.
         /// </summary>
-        private static bool _isExeModuleAwailable;
+        private static bool _isExeModuleAvailable;
 
         /// <summary>
         /// Set after the first lookup, so a missing exe is only searched for once per process.
@@ -80,7 +80,7 @@ namespace jalriRen
         /// </summary>
         private static bool CheckExeModule()
         {
-            if (_isExeModuleAwailable)
+            if (_isExeModuleAvailable)
             {
                 return true;
             }
@@ -91,14 +91,14 @@ namespace jalriRen
             _isExeModuleChecked = true;
             try
             {
-                _isExeModuleAwailable = File.Exists(GetCurrentProcessFolder() + kExeModule);
+                _isExeModuleAvailable = File.Exists(GetCurrentProcessFolder() + kExeModule);
             }
             catch (Exception x)
             {
                 Logger.WriteLine(x);
-                _isExeModuleAwailable = false;
+                _isExeModuleAvailable = false;
             }
-            return _isExeModuleAwailable;
+            return _isExeModuleAvailable;
         }
 
         /// <summary>
@@ -494,20 +494,20 @@ namespace jalriRen
                 // the folder the entry is in, without the entry's own name
                 lastFolderPath = CombinePath(crumbs, crumbs.Length - 2);
             }
-            var currentFolderstore = treeItemRoot;
-            // A miss sets currentFolderstore to null, so it is reset to the root below before
+            var currentFolderStore = treeItemRoot;
+            // A miss sets currentFolderStore to null, so it is reset to the root below before
             // walking the crumbs.
-            var found = _pathToFolderDictionary.TryGetValue(lastFolderPath, out currentFolderstore);
+            var found = _pathToFolderDictionary.TryGetValue(lastFolderPath, out currentFolderStore);
             var name = crumbs[crumbs.Length - 1];
             // In a known folder an empty or already listed name is skipped, as the walk below skips it.
-            if (found && (string.IsNullOrEmpty(name) || currentFolderstore.findChildByName(name) != null))
+            if (found && (string.IsNullOrEmpty(name) || currentFolderStore.findChildByName(name) != null))
             {
                 return;
             }
             // if the group of folders doesn't exist then we make!
             if (!found)
             {
-                currentFolderstore = treeItemRoot;
+                currentFolderStore = treeItemRoot;
                 for (var i = 0; i < crumbs.Length; i++)
                 {
                     name = crumbs[i];
@@ -519,7 +519,7 @@ namespace jalriRen
                     {
                         return;
                     }
-                    var tempFolderStore = currentFolderstore.findChildByName(name);
+                    var tempFolderStore = currentFolderStore.findChildByName(name);
                     // A file whose name already exists in this folder is skipped, so the first
                     // entry with that name wins.
                     if (tempFolderStore != null && isFile)
@@ -538,7 +538,7 @@ namespace jalriRen
                         {
                             // Reusing the existing folder id keeps the earlier entries and their
                             // tags instead of creating a duplicate during a re-sync.
-                            fId = FindInCatalog(name, currentFolderstore.Id, scanParams);
+                            fId = FindInCatalog(name, currentFolderStore.Id, scanParams);
                         }
                         if (fId != 0)
                         {
@@ -560,26 +560,26 @@ namespace jalriRen
                             folderItem.SetValue(9002, "1");
                             folderItem.SetValue(ShItemProps.kFilenamePathExists, "0");
                             folderItem.SetValue(ShItemProps.kFilenameFileExists, "1");
-                            fId = scanParams.Database.AddItem(folderItem, currentFolderstore.Id, currentFolderstore.Id);
+                            fId = scanParams.Database.AddItem(folderItem, currentFolderStore.Id, currentFolderStore.Id);
                             if (scanParams.IsSync)
                             {
                                 scanParams.SyncItemsAdded.Add(fId);
                             }
                             scanParams.IncrementFolders();
                         }
-                        tempFolderStore = currentFolderstore.addChild(new TreeItem(fId, name, true));
+                        tempFolderStore = currentFolderStore.addChild(new TreeItem(fId, name, true));
                         // CombinePath(crumbs, i) is the path up to and including crumb i. This
                         // matches the key that later entries in this folder look up.
                         _pathToFolderDictionary.Add(CombinePath(crumbs, i), tempFolderStore);
                     }
-                    currentFolderstore = tempFolderStore;
+                    currentFolderStore = tempFolderStore;
                 }
             }
 
             var id = 0ul;
             if (scanParams.IsSync)
             {
-                id = FindInCatalog(name, currentFolderstore.Id, scanParams);
+                id = FindInCatalog(name, currentFolderStore.Id, scanParams);
             }
             PropertyList ritem = null;
             if (id != 0)
@@ -658,7 +658,7 @@ namespace jalriRen
             ritem.SetValue(3008, item.GetValue(3008));
             if (id == 0)
             {
-                id = scanParams.Database.AddItem(ritem, currentFolderstore.Id, currentFolderstore.Id);
+                id = scanParams.Database.AddItem(ritem, currentFolderStore.Id, currentFolderStore.Id);
                 if (scanParams.IsSync)
                 {
                     scanParams.SyncItemsAdded.Add(id);
@@ -672,7 +672,7 @@ namespace jalriRen
             }
             // Size comes from the stored value, so an entry with no size counts as 0 in the folder
             // totals.
-            currentFolderstore.addChild(new TreeItem(id, name, isFolder, ritem.GetValue<ulong>(ShItemProps.KeyCoreItemFileSizeBytes), null));
+            currentFolderStore.addChild(new TreeItem(id, name, isFolder, ritem.GetValue<ulong>(ShItemProps.KeyCoreItemFileSizeBytes), null));
         }
 
         /// <summary>

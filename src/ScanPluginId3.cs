@@ -53,7 +53,7 @@ namespace jalriRen
                         item.SetValue(CGlobals.Id3Duration, (long)properties.Duration.TotalMilliseconds);
                         item.SetValue(CGlobals.Id3Bitrate, properties.AudioBitrate);
                         item.SetValue(CGlobals.Id3SampleRate, properties.AudioSampleRate);
-                        item.SetValue(CGlobals.Id3Chanels, properties.AudioChannels);
+                        item.SetValue(CGlobals.Id3Channels, properties.AudioChannels);
                     }
 
                     if (Settings.ScanId3ReplaceFilename)

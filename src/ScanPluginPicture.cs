@@ -97,7 +97,7 @@ namespace jalriRen
                     }
 
                     // Check if we need this
-                    if (Settings.ScanPixExcludeSmall && pic.OriginalHeight <= Settings.ScanPicsSmallSize
+                    if (Settings.ScanPicsExcludeSmall && pic.OriginalHeight <= Settings.ScanPicsSmallSize
                         && pic.OriginalWidth <= Settings.ScanPicsSmallSize)
                     {
                         // Skipped small images still count as pictures and report success, but
@@ -248,7 +248,7 @@ namespace jalriRen
                     exifIsDiscovered = GrabExifProperty(reader, ExifTags.WhiteBalance, PropertyID.PictWhiteBalance, item) || exifIsDiscovered;
                     exifIsDiscovered = GrabExifProperty(reader, ExifTags.MeteringMode, PropertyID.PictMeteringMode, item) || exifIsDiscovered;
                     exifIsDiscovered = GrabExifProperty(reader, ExifTags.ExposureProgram, PropertyID.PictExposureProgram, item) || exifIsDiscovered;
-                    exifIsDiscovered = GrabExifProperty(reader, ExifTags.ISOSpeed, PropertyID.PictIsoSpeed, item) || exifIsDiscovered;
+                    exifIsDiscovered = GrabExifProperty(reader, ExifTags.ISOSpeedRatings, PropertyID.PictIsoSpeed, item) || exifIsDiscovered;
                     exifIsDiscovered = GrabExifProperty(reader, ExifTags.Compression, PropertyID.PictCompression, item) || exifIsDiscovered;
                     exifIsDiscovered = GrabExifProperty(reader, ExifTags.FocalLength, PropertyID.PictFocalLength, item) || exifIsDiscovered;
                     exifIsDiscovered = GrabExifProperty(reader, ExifTags.ExposureTime, PropertyID.PictExposureTime, item) || exifIsDiscovered;

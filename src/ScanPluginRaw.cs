@@ -15,7 +15,7 @@ namespace jalriRen
         /// These two flags cache the result of the module check, so the disk is probed only once
         /// per plugin instance.
         /// </summary>
-        private bool _isRawModuleAwailable;
+        private bool _isRawModuleAvailable;
         private bool _isRawModuleUnavailable;
         /// <summary>
         /// The leading backslash is part of the name because it is appended directly to the process
@@ -258,7 +258,7 @@ namespace jalriRen
         {
             // The module is found or ruled out once. After that, the answer is not rechecked even
             // if the file later appears or disappears.
-            if (_isRawModuleAwailable)
+            if (_isRawModuleAvailable)
             {
                 return true;
             }
@@ -271,23 +271,23 @@ namespace jalriRen
             {
                 if (File.Exists(GetCurrentProcessFolder() + kRawModule))
                 {
-                    _isRawModuleAwailable = true;
+                    _isRawModuleAvailable = true;
                     _isRawModuleUnavailable = false;
                 }
                 else
                 {
-                    _isRawModuleAwailable = false;
+                    _isRawModuleAvailable = false;
                     _isRawModuleUnavailable = true;
                 }
             }
             catch (Exception ex)
             {
                 Logger.WriteLine(ex, Logger.Levels.CriticalError);
-                _isRawModuleAwailable = false;
+                _isRawModuleAvailable = false;
                 _isRawModuleUnavailable = true;
             }
 
-            return _isRawModuleAwailable;
+            return _isRawModuleAvailable;
         }
     }
 }

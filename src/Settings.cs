@@ -36,7 +36,7 @@ namespace jalriRen
 
         public static bool ScanPicsEnable;
         public static int ScanPicsThumbSize;
-        public static bool ScanPixExcludeSmall;
+        public static bool ScanPicsExcludeSmall;
         public static bool ScanPicsThumbsGrabEmbedded;
         public static int ScanPicsSmallSize;
         public static string ScanPicsExtensions;
@@ -159,7 +159,7 @@ namespace jalriRen
 
             ScanPicsEnable = LoadBoolFromInt("Scanning.ScanPlugin.Pictures.Enable", true);
             ScanPicsThumbSize = LoadInt("Scanning.ScanPlugin.Pictures.ThumbSize", 200);
-            ScanPixExcludeSmall = LoadBoolFromInt("Scanning.ScanPlugin.Pictures.ExcludeSmall", true);
+            ScanPicsExcludeSmall = LoadBoolFromInt("Scanning.ScanPlugin.Pictures.ExcludeSmall", true);
             // This is a pixel size applied to both width and height of a picture.
             ScanPicsSmallSize = LoadInt("Scanning.ScanPlugin.Pictures.SmallSize", 16);
             ScanPicsThumbsGrabEmbedded = LoadBoolFromInt("Scanning.ScanPlugin.Pictures.ThumbsGrabEmbedded", true);

@@ -81,7 +81,7 @@ namespace jalriRen.Tests
         [Fact]
         public void PictureWithoutExifIsDecodedAndASmallOneIsSkipped()
         {
-            Settings.ScanPicsEnable = Settings.ScanExifEnable = Settings.ScanPixExcludeSmall = true;
+            Settings.ScanPicsEnable = Settings.ScanExifEnable = Settings.ScanPicsExcludeSmall = true;
             Settings.ScanPicsSmallSize = 16;
 
             Assert.True(Scan(Picture("large.png", 300, 150, ImageFormat.Png), out var large));

@@ -12,7 +12,7 @@ namespace jalriRen.FFmpeg
     /// </summary>
     class FFmpegTools
     {
-        static bool _isFFmpegModuleAwailable = false;
+        static bool _isFFmpegModuleAvailable = false;
         static bool _isFFmpegModuleChecked = false;
         const string kFFmpegModule = "\\ffmpeg.exe";
         const string kX64 = "\\x64";
@@ -43,7 +43,7 @@ namespace jalriRen.FFmpeg
         /// </summary>
         static bool CheckExeModule()
         {
-            if (_isFFmpegModuleAwailable)
+            if (_isFFmpegModuleAvailable)
             {
                 return true;
             }
@@ -57,14 +57,14 @@ namespace jalriRen.FFmpeg
 
             try
             {
-                _isFFmpegModuleAwailable = File.Exists(FFmpegModulePath);
+                _isFFmpegModuleAvailable = File.Exists(FFmpegModulePath);
             }
             catch (Exception)
             {
-                _isFFmpegModuleAwailable = false;
+                _isFFmpegModuleAvailable = false;
             }
 
-            return _isFFmpegModuleAwailable;
+            return _isFFmpegModuleAvailable;
         }
 
         public FFmpegTools(string pathToFile)

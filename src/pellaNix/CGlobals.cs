@@ -10,7 +10,7 @@ namespace jalriRen.pellaNix
         public const ulong Collection = w3Consts.W3_ID_MY_COLLECTION;
         public const ulong Contacts = w3Consts.W3_ID_MY_CONTACTS;
         public const ulong Tags = w3Consts.W3_ID_MY_KEYWORDS;
-        public const ulong Trash = w3Consts.W3_ID_RECYLE_BIN;
+        public const ulong Trash = w3Consts.W3_ID_RECYCLE_BIN;
         public const ulong Locations = w3Consts.W3_ID_MY_LOCATIONS;
 
         // item types
@@ -67,7 +67,7 @@ namespace jalriRen.pellaNix
         public const int ExifFlashUsed = w3Consts.W3_FIELD_EXIF_FLASH_USED;
         public const int ExifIsColor = w3Consts.W3_FIELD_EXIF_IS_COLOR;
         public const int ExifProcess = w3Consts.W3_FIELD_EXIF_PROCESS;
-        public const int ExifWhiteBallance = w3Consts.W3_FIELD_EXIF_WHITE_BALLANCE;
+        public const int ExifWhiteBalance = w3Consts.W3_FIELD_EXIF_WHITE_BALANCE;
         public const int ExifMeteringMode = w3Consts.W3_FIELD_EXIF_METERING_MODE;
         public const int ExifExposureProgram = w3Consts.W3_FIELD_EXIF_EXPOSURE_PROG;
         public const int ExifIsoEquivalent = w3Consts.W3_FIELD_EXIF_ISO_EQUIVALENT;
@@ -97,7 +97,7 @@ namespace jalriRen.pellaNix
         public const int Id3Year = w3Consts.W3_FIELD_ID3_YEAR;
         public const int Id3Bitrate = w3Consts.W3_FIELD_ID3_BITRATE;
         public const int Id3SampleRate = w3Consts.W3_FIELD_ID3_SAMPLE_RATE;
-        public const int Id3Chanels = w3Consts.W3_FIELD_ID3_CHANELS;
+        public const int Id3Channels = w3Consts.W3_FIELD_ID3_CHANNELS;
         public const int Id3Comments = w3Consts.W3_FIELD_ID3_COMMENTS;
     }
 }

@@ -256,7 +256,7 @@ internal class PropertyList
         AddInfo(w3Consts.W3_FIELD_FILE_INFO_FIRST);
     }
 
-    public void AddLocaionInfo()
+    public void AddLocationInfo()
     {
         AddInfo(w3Consts.W3_FIELD_LOCATION_INFO_FIRST);
     }

@@ -11,8 +11,8 @@ internal class w3Consts
     public const ulong W3_ID_MY_CONTACTS = 2;
     /// field MyKeywords (W3_TYPE_KEYWORDS_LIST)
     public const ulong W3_ID_MY_KEYWORDS = 3;
-    /// field RecyleBin (W3_TYPE_TRASH)
-    public const ulong W3_ID_RECYLE_BIN = 4;
+    /// field RecycleBin (W3_TYPE_TRASH)
+    public const ulong W3_ID_RECYCLE_BIN = 4;
     /// field MyLocations (W3_TYPE_LOCATIONS_LIST)
     public const ulong W3_ID_MY_LOCATIONS = 5;
     /// The last top level item ID
@@ -265,8 +265,8 @@ internal class w3Consts
     /// "W3_FIELD_EXIF_PROCESS"
     public const int W3_FIELD_EXIF_PROCESS = 5009;
 
-    /// "W3_FIELD_EXIF_WHITE_BALLANCE"
-    public const int W3_FIELD_EXIF_WHITE_BALLANCE = 5010;
+    /// "W3_FIELD_EXIF_WHITE_BALANCE"
+    public const int W3_FIELD_EXIF_WHITE_BALANCE = 5010;
 
     /// "W3_FIELD_EXIF_METERING_MODE"
     public const int W3_FIELD_EXIF_METERING_MODE = 5011;
@@ -361,8 +361,8 @@ internal class w3Consts
     /// "W3_FIELD_ID3_SAMPLE_RATE"
     public const int W3_FIELD_ID3_SAMPLE_RATE = 6008;
 
-    /// "W3_FIELD_ID3_CHANELS"
-    public const int W3_FIELD_ID3_CHANELS = 6009;
+    /// "W3_FIELD_ID3_CHANNELS"
+    public const int W3_FIELD_ID3_CHANNELS = 6009;
 
     /// "W3_FIELD_ID3_COMMENTS"
     public const int W3_FIELD_ID3_COMMENTS = 6010;
@@ -478,7 +478,7 @@ internal class w3Consts
     public const int W3_TYPE_FILE_LAST = 121;
 
     /// The first folder type
-    public const int W3_TYPE_FODLER_FIRST = 122;
+    public const int W3_TYPE_FOLDER_FIRST = 122;
 
     /// Type of an "Audio CD" folder (Result of scanning an Audio CD)
     public const int W3_TYPE_AUDIOCD = 122;
@@ -627,8 +627,8 @@ internal class w3Consts
     /// "Type" "W3_META_SEARCH_FILTER_DATECREATED_CONDITION"
     public const string W3_META_SEARCH_FILTER_DATECREATED_CONDITION = "search.filter.date.created.condition";
 
-    /// "Type" "W3_META_SEARCH_FILTER_DIPLICATES_FIELDS"
-    public const string W3_META_SEARCH_FILTER_DIPLICATES_FIELDS = "search.filter.duplicates.fields";
+    /// "Type" "W3_META_SEARCH_FILTER_DUPLICATES_FIELDS"
+    public const string W3_META_SEARCH_FILTER_DUPLICATES_FIELDS = "search.filter.duplicates.fields";
 
     /// "Type" "W3_META_SEARCH_FILTER_LOOK_IN_BRANCH"
     public const string W3_META_SEARCH_FILTER_LOOK_IN_BRANCH = "search.filter.look.in.branch";

@@ -619,7 +619,7 @@ namespace jalriRen.pellaNix
 		{
 			try
 			{
-				var command = new SQLiteCommand(w3SqlQueries.updateFoldeSize(), _db);
+				var command = new SQLiteCommand(w3SqlQueries.updateFolderSize(), _db);
 				command.Parameters.Add(new SQLiteParameter("@id_item", idFolder));
 				command.Parameters.Add(new SQLiteParameter("@size", folderSize));
 				command.ExecuteNonQuery();
@@ -710,7 +710,7 @@ namespace jalriRen.pellaNix
 				command.Parameters.Add(new SQLiteParameter("@duration", item.GetValue(CGlobals.Id3Duration)));
 				command.Parameters.Add(new SQLiteParameter("@bitrate", item.GetValue(CGlobals.Id3Bitrate)));
 				command.Parameters.Add(new SQLiteParameter("@sample_rate", item.GetValue(CGlobals.Id3SampleRate)));
-				command.Parameters.Add(new SQLiteParameter("@channels", item.GetValue(CGlobals.Id3Chanels)));
+				command.Parameters.Add(new SQLiteParameter("@channels", item.GetValue(CGlobals.Id3Channels)));
 				command.ExecuteNonQuery();
 			}
 			catch (Exception ex)
@@ -803,7 +803,7 @@ namespace jalriRen.pellaNix
 				command.Parameters.Add(new SQLiteParameter("@flash_used", item.GetValue(CGlobals.ExifFlashUsed)));
 				command.Parameters.Add(new SQLiteParameter("@is_color", item.GetValue(CGlobals.ExifIsColor)));
 				command.Parameters.Add(new SQLiteParameter("@process", item.GetValue(CGlobals.ExifProcess)));
-				command.Parameters.Add(new SQLiteParameter("@white_ballance", item.GetValue(CGlobals.ExifWhiteBallance)));
+				command.Parameters.Add(new SQLiteParameter("@white_ballance", item.GetValue(CGlobals.ExifWhiteBalance)));
 				command.Parameters.Add(new SQLiteParameter("@metering_mode", item.GetValue(CGlobals.ExifMeteringMode)));
 				command.Parameters.Add(new SQLiteParameter("@exposure_prog", item.GetValue(CGlobals.ExifExposureProgram)));
 				command.Parameters.Add(new SQLiteParameter("@iso_equivalent", item.GetValue(CGlobals.ExifIsoEquivalent)));
@@ -1453,7 +1453,7 @@ namespace jalriRen.pellaNix
 				CGlobals.Id3Year,
 				CGlobals.Id3Bitrate,
 				CGlobals.Id3SampleRate,
-				CGlobals.Id3Chanels,
+				CGlobals.Id3Channels,
 				CGlobals.Id3Comments
 			};
 			return ParseLoadInfoQuery(w3SqlQueries.loadId3Tags(), id, fields, item);
@@ -1473,7 +1473,7 @@ namespace jalriRen.pellaNix
 				CGlobals.ExifFlashUsed,
 				CGlobals.ExifIsColor,
 				CGlobals.ExifProcess,
-				CGlobals.ExifWhiteBallance,
+				CGlobals.ExifWhiteBalance,
 				CGlobals.ExifMeteringMode,
 				CGlobals.ExifExposureProgram,
 				CGlobals.ExifIsoEquivalent,
@@ -1850,7 +1850,7 @@ namespace jalriRen.pellaNix
 		{
 			try
 			{
-				var cmd = new SQLiteCommand(w3SqlQueries.insertLastSycnResult(), _db);
+				var cmd = new SQLiteCommand(w3SqlQueries.insertLastSyncResult(), _db);
 				cmd.Parameters.Add(new SQLiteParameter("@id_item", DbType.AnsiString));
 				cmd.Parameters.Add(new SQLiteParameter("@status", code));
 				foreach (w3hid id in list)

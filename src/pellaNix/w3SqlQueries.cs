@@ -171,7 +171,7 @@ namespace jalriRen.pellaNix
             return "SELECT count(*) FROM w3_picture WHERE  id_item = @id_item";
         }
 
-        public static string updateFoldeSize()
+        public static string updateFolderSize()
         {
             return "UPDATE w3_fileInfo SET size = @size WHERE id_item = @id_item";
         }
@@ -290,7 +290,7 @@ namespace jalriRen.pellaNix
             return "DROP TABLE IF EXISTS w3_lastSyncResults; CREATE TABLE IF NOT EXISTS w3_lastSyncResults (id_item, status);";
         }
 
-        public static string insertLastSycnResult()
+        public static string insertLastSyncResult()
         {
             return "INSERT INTO w3_lastSyncResults (id_item, status) VALUES (@id_item, @status)";
         }

@@ -32,7 +32,7 @@ namespace ExifLib
         WhiteBalance = 0xA403,
         MeteringMode = 0x9207,
         ExposureProgram = 0x8822,
-        ISOSpeed = 0x8827,
+        ISOSpeedRatings = 0x8827,
         Compression = 0x0103,
         FocalLength = 0x920A,
         ExposureTime = 0x829A,
