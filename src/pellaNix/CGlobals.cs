@@ -33,7 +33,7 @@ namespace jalriRen.pellaNix
         public const int CommentsIndex = w3Consts.W3_FIELD_COMMON_COMMENTS;
         public const int CommonRatingIndex = w3Consts.W3_FIELD_COMMON_RATING;
         // LoadCommonInfo reads itype here, and UpdateItem saves it back as the catalog type
-        public const int ThumbnailNoIndex = w3Consts.W3_FIELD_CATALOG_TYPE;
+        public const int CatalogTypeIndex = w3Consts.W3_FIELD_CATALOG_TYPE;
         public const int CommonFlagsIndex = w3Consts.W3_FIELD_CATALOG_WHOLE_FLAGS;
 
         // file info

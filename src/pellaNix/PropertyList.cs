@@ -188,9 +188,9 @@ internal class PropertyList
     {
         // A missing key and a stored empty value both give an empty string; use HasField to tell
         // them apart.
-        if (_properties.TryGetValue(key, out string? value1))
+        if (_properties.TryGetValue(key, out string? value))
         {
-            return value1;
+            return value;
         }
 
         return string.Empty;
@@ -204,8 +204,7 @@ internal class PropertyList
     {
         try
         {
-            string? value = string.Empty;
-            if (_properties.TryGetValue(key, out value))
+            if (_properties.TryGetValue(key, out string? value))
             {
                 return (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromString(value);
             }

@@ -492,7 +492,7 @@ internal class w3Consts
     /// Type of a "My Keywords" virtual folder.
     public const int W3_TYPE_KEYWORDS_LIST = 152;
 
-    /// Type of a "Recyle Bin" virtual folder.
+    /// Type of a "Recycle Bin" virtual folder.
     public const int W3_TYPE_TRASH = 153;
 
     /// Type of a "My Locations" virtual folder.
@@ -522,7 +522,7 @@ internal class w3Consts
     /// Type of an "MP3 player"
     public const int W3_TYPE_MP3_PLAYER = 176;
 
-    /// Type of a "Mobile device" (Phones, Tables, etc.)
+    /// Type of a "Mobile device" (Phones, Tablets, etc.)
     public const int W3_TYPE_MOBILE_DEVICE = 177;
 
     /// Type of a "CD drive"

@@ -39,7 +39,7 @@ namespace jalriRen.pellaNix
 		/// </summary>
 		private readonly Dictionary<ulong, PropertyList> _itemsCache = new Dictionary<ulong, PropertyList>();
 		/// <summary>
-		/// Allow or disable caching. Cache will be cleared when its capacity raeches 500,000 PropertyList-s
+		/// Allow or disable caching. Cache will be cleared when its capacity reaches 500,000 PropertyList-s
 		/// </summary>
 		public bool AllowCache { get; set; } = true;
 
@@ -113,7 +113,7 @@ namespace jalriRen.pellaNix
 		/// <summary>
 		/// Creates database at path=filename
 		/// </summary>
-		/// <param name="filename">Full path to database setupo file</param>
+		/// <param name="filename">Full path to database setup file</param>
 		/// <returns></returns>
 		public bool CreateDatabase(string filename)
 		{
@@ -177,10 +177,10 @@ namespace jalriRen.pellaNix
 		}
 
 		/// <summary>
-		/// Creates sytem folders, like "Collection", "Tags", "Contacts"
+		/// Creates system folders, like "Collection", "Tags", "Contacts"
 		/// </summary>
 		/// <param name="db">instance of db connection</param>
-		/// <returns>true is success</returns>
+		/// <returns>true if success</returns>
 		private bool CreateRootItems(SQLiteConnection db)
 		{
 			w3hid[] ids =
@@ -201,7 +201,11 @@ namespace jalriRen.pellaNix
 			};
 			int[] fileTypes =
 			{
-				150,151,152,153,154
+				w3Consts.W3_TYPE_MY_COLLECTION,
+				w3Consts.W3_TYPE_CONTACTS_LIST,
+				w3Consts.W3_TYPE_KEYWORDS_LIST,
+				w3Consts.W3_TYPE_TRASH,
+				w3Consts.W3_TYPE_LOCATIONS_LIST
 			};
 			// UpdateItem and the Save* helpers always work on _db. The creation connection is
 			// swapped in for the loop, and the finally block restores the previous one even on an
@@ -287,7 +291,7 @@ namespace jalriRen.pellaNix
 		{
 			return new List<int>()
 			{
-				1, 2, 3003
+				CGlobals.CommonNameIndex, CGlobals.CommentsIndex, w3Consts.W3_FIELD_FILE_NAME
 			};
 		}
 
@@ -463,14 +467,13 @@ namespace jalriRen.pellaNix
 		}
 
 		/// <summary>
-		/// Updates (or adds if new) an item in dattabase
+		/// Updates (or adds if new) an item in database
 		/// </summary>
 		/// <param name="item">w3db item, which is instance of PropertyList class</param>
 		/// <returns></returns>
 		public bool UpdateItem(PropertyList item)
 		{
-			w3hid id = item.Id;
-			return UpdateItem(id, item);
+			return UpdateItem(item.Id, item);
 		}
 
 		/// <summary>
@@ -494,7 +497,7 @@ namespace jalriRen.pellaNix
 				result = UpdateFolderSize(idFolder, w3SqlQueries.DbTables.tableDecent);
 				parent = GetParentForItem(idFolder, w3SqlQueries.DbTables.tableDecent);
 			}
-			else if (itemType >= 122) // some folder type
+			else if (itemType >= w3Consts.W3_TYPE_FOLDER_FIRST) // some folder type
 			{
 				// recalculating size for real folders
 				result = UpdateFolderSize(idFolder, w3SqlQueries.DbTables.tableStrict);
@@ -509,13 +512,13 @@ namespace jalriRen.pellaNix
 			}
 			// The strict ancestor chain is refreshed first. Its result is not returned, so a
 			// failure up that chain does not change this method's result.
-			if (recursiveUp && realParent > 5)
+			if (recursiveUp && realParent > w3Consts.W3_ID_TOP_LEVEL_LAST)
 			{
 				RecalculateFolderSize(realParent, true);
 			}
 			// The decent parent is walked separately only when it differs from the strict parent,
 			// so a shared parent is not recalculated twice. Ids at or below 5 stop the climb.
-			if (recursiveUp && parent != realParent && parent > 5)
+			if (recursiveUp && parent != realParent && parent > w3Consts.W3_ID_TOP_LEVEL_LAST)
 			{
 				return RecalculateFolderSize(parent, true);
 			}
@@ -564,7 +567,7 @@ namespace jalriRen.pellaNix
 				parent = GetParentForItem(idFolder, w3SqlQueries.DbTables.tableDecent);
 				result = UpdateFolderSize(idFolder, w3SqlQueries.DbTables.tableDecent);
 			}
-			else if (itemType >= 122) // some folder type
+			else if (itemType >= w3Consts.W3_TYPE_FOLDER_FIRST) // some folder type
 			{
 				// recalculating size for real folders
 				parent = GetParentForItem(idFolder, w3SqlQueries.DbTables.tableDecent);
@@ -581,13 +584,13 @@ namespace jalriRen.pellaNix
 			{
 				return false;
 			}
-			if (bRecursiveUp && realParent > 5)
+			if (bRecursiveUp && realParent > w3Consts.W3_ID_TOP_LEVEL_LAST)
 			{
 				UpdateFolderSize(realParent, true);
 			}
 			// Same stop rules as above: no recursion, a parent shared with the strict tree, or a
 			// fixed root id (5 or below).
-			if (!bRecursiveUp || parent == realParent || parent <= 5)
+			if (!bRecursiveUp || parent == realParent || parent <= w3Consts.W3_ID_TOP_LEVEL_LAST)
 			{
 				return true;
 			}
@@ -633,7 +636,7 @@ namespace jalriRen.pellaNix
 
 
 		/// <summary>
-		/// Updates (or adds if new) an item in dattabase
+		/// Updates (or adds if new) an item in database
 		/// </summary>
 		/// <param name="id">Item id</param>
 		/// <param name="item">w3db item, which is instance of PropertyList class</param>
@@ -834,9 +837,9 @@ namespace jalriRen.pellaNix
 
 		/// <summary>
 		/// Stores custom fields as one JSON text. Indexes 12000 to 12005 are fixed. Index 12000
-		/// gives the number of field sets and 12001 the number of key maps, each capped at 10.
-		/// Entry i of either kind uses a block 100 wide. For example, field set 2 adds 12210 to
-		/// 12215 and key map 2 adds 12220 to 12225.
+		/// gives the number of audio streams and 12001 the number of video streams, each capped at
+		/// 10. Stream i of either kind uses a block 100 wide. For example, audio stream 2 adds 12210
+		/// to 12215 and video stream 2 adds 12220 to 12225.
 		/// </summary>
 		private bool SaveCustomFields(w3hid id, PropertyList item)
 		{
@@ -845,33 +848,33 @@ namespace jalriRen.pellaNix
 				//fields indexes to save
 				List<int> fields = new List<int>(32);
 				// constant fields
-				fields.Add(12000);
-				fields.Add(12001);
-				fields.Add(12002);
-				fields.Add(12003);
-				fields.Add(12004);
-				fields.Add(12005);
-				int countKeyMaps = item.GetValue<int>(12001);
-				int countFieldSets = item.GetValue<int>(12000);
-				//key maps
-				for (int i = 0; i < countFieldSets && i < 10; i++)
+				fields.Add(w3Consts.W3_FIELD_MEDIA_AUDIO_COUNT);
+				fields.Add(w3Consts.W3_FIELD_MEDIA_VIDEO_COUNT);
+				fields.Add(w3Consts.W3_FIELD_MEDIA_GENERAL_ARTIST);
+				fields.Add(w3Consts.W3_FIELD_MEDIA_GENERAL_ALBUM);
+				fields.Add(w3Consts.W3_FIELD_MEDIA_GENERAL_DURATION);
+				fields.Add(w3Consts.W3_FIELD_MEDIA_GENERAL_TRACK);
+				int countVideoStreams = item.GetValue<int>(w3Consts.W3_FIELD_MEDIA_VIDEO_COUNT);
+				int countAudioStreams = item.GetValue<int>(w3Consts.W3_FIELD_MEDIA_AUDIO_COUNT);
+				//audio streams
+				for (int i = 0; i < countAudioStreams && i < 10; i++)
 				{
-					fields.Add(12011 + i * 100);
-					fields.Add(12010 + i * 100);
-					fields.Add(12012 + i * 100);
-					fields.Add(12013 + i * 100);
-					fields.Add(12014 + i * 100);
-					fields.Add(12015 + i * 100);
+					fields.Add(w3Consts.W3_FIELD_MEDIA_AUDIO_CHANNELS + i * 100);
+					fields.Add(w3Consts.W3_FIELD_MEDIA_AUDIO_FORMAT + i * 100);
+					fields.Add(w3Consts.W3_FIELD_MEDIA_AUDIO_SAMPLINGRATE + i * 100);
+					fields.Add(w3Consts.W3_FIELD_MEDIA_AUDIO_BITRATE + i * 100);
+					fields.Add(w3Consts.W3_FIELD_MEDIA_AUDIO_CODEC + i * 100);
+					fields.Add(w3Consts.W3_FIELD_MEDIA_AUDIO_LANGUAGE + i * 100);
 				}
-				//key values
-				for (int i = 0; i < countKeyMaps && i < 10; i++)
+				//video streams
+				for (int i = 0; i < countVideoStreams && i < 10; i++)
 				{
-					fields.Add(12020 + i * 100);
-					fields.Add(12021 + i * 100);
-					fields.Add(12022 + i * 100);
-					fields.Add(12023 + i * 100);
-					fields.Add(12024 + i * 100);
-					fields.Add(12025 + i * 100);
+					fields.Add(w3Consts.W3_FIELD_MEDIA_VIDEO_ASPECT_RATIO + i * 100);
+					fields.Add(w3Consts.W3_FIELD_MEDIA_VIDEO_HEIGHT + i * 100);
+					fields.Add(w3Consts.W3_FIELD_MEDIA_VIDEO_WIDTH + i * 100);
+					fields.Add(w3Consts.W3_FIELD_MEDIA_VIDEO_CODEC + i * 100);
+					fields.Add(w3Consts.W3_FIELD_MEDIA_VIDEO_FRAMERATE + i * 100);
+					fields.Add(w3Consts.W3_FIELD_MEDIA_VIDEO_BITSPIXELS + i * 100);
 				}
 
 				// MakeJson drops empty values and strips the 12000 base. For example, 12215 is
@@ -935,7 +938,7 @@ namespace jalriRen.pellaNix
 				{
 					continue;
 				}
-				json.Set(field >= 12000 ? field - 12000 : field, value);
+				json.Set(field >= w3Consts.W3_FIELD_MEDIA_INFO_FIRST ? field - w3Consts.W3_FIELD_MEDIA_INFO_FIRST : field, value);
 			}
 			return json.Write();
 		}
@@ -981,7 +984,7 @@ namespace jalriRen.pellaNix
 		}
 
 		/// <summary>
-		/// Sets an item parent (if inside database only, file operation are perferomed at explorer level)
+		/// Sets an item parent (if inside database only, file operations are performed at explorer level)
 		/// </summary>
 		/// <param name="id">Item to be added</param>
 		/// <param name="parentDecent">Parent Id for decent folder structure</param>
@@ -1018,7 +1021,7 @@ namespace jalriRen.pellaNix
 		/// </summary>
 		/// <param name="parentDecent">Parent id (for decent branch)</param>
 		/// <param name="parentStrict">Parent id (for strict branch)</param>
-		/// <param name="addToDecent">Wether a file has to be added to decent tree within parent parentDecent</param>
+		/// <param name="addToDecent">Whether a file has to be added to decent tree within parent parentDecent</param>
 		/// <returns></returns>
 		public w3hid InsertEmptyItem(w3hid parentDecent, w3hid parentStrict, bool addToDecent = true)
 		{
@@ -1040,7 +1043,7 @@ namespace jalriRen.pellaNix
 		}
 
 		/// <summary>
-		/// Puts an PropertyList in w3db object to limited (500k items) cache
+		/// Puts a PropertyList in w3db object to limited (500k items) cache
 		/// </summary>
 		/// <param name="id"></param>
 		/// <param name="item"></param>
@@ -1063,7 +1066,7 @@ namespace jalriRen.pellaNix
 		/// </summary>
 		/// <param name="item">w3db item, which is instance of PropertyList class</param>
 		/// <param name="parentDecent">Parent for decent tree</param>
-		/// <param name="parentStrict">Parente for strict tree</param>
+		/// <param name="parentStrict">Parent for strict tree</param>
 		/// <param name="addToDecent">If true, item will be set to be child of parentDecent in decent tree</param>
 		/// <returns>Id of new item</returns>
 		public w3hid AddItem(PropertyList item, w3hid parentDecent, w3hid parentStrict, bool addToDecent = true)
@@ -1079,13 +1082,13 @@ namespace jalriRen.pellaNix
 		}
 
 		/// <summary>
-		/// Updates serach keys for item
+		/// Updates search keys for item
 		/// </summary>
 		/// <param name="id">Item Id</param>
 		/// <param name="item"></param>
 		private void UpdateSearchIndex(w3hid id, PropertyList item)
 		{
-			//add common name as search key for the barest minumum
+			//add common name as search key for the barest minimum
 			if (_searchFields == null || _searchFields.Count == 0)
 			{
 				_searchFields = new List<int>() {CGlobals.CommonNameIndex};
@@ -1152,13 +1155,13 @@ namespace jalriRen.pellaNix
 		/// <param name="idVolume"></param>
 		public void InsertVolumeRecord(w3hid idVolume)
 		{
-			var cmd2 = new SQLiteCommand(w3SqlQueries.insertVolumeRecord(), _db);
-			cmd2.Parameters.Add(new SQLiteParameter("@id_volume", idVolume));
-			cmd2.ExecuteNonQuery();
+			var cmd = new SQLiteCommand(w3SqlQueries.insertVolumeRecord(), _db);
+			cmd.Parameters.Add(new SQLiteParameter("@id_volume", idVolume));
+			cmd.ExecuteNonQuery();
 		}
 
 		/// <summary>
-		/// Saves thumbnail data (file thumbnail is stored separatly to increase performance)
+		/// Saves thumbnail data (file thumbnail is stored separately to increase performance)
 		/// </summary>
 		/// <param name="id">Item id</param>
 		/// <param name="data">Picture data as a memory stream</param>
@@ -1272,7 +1275,7 @@ namespace jalriRen.pellaNix
 		}
 
 		/// <summary>
-		/// Links an item and a tag together (take care of checking item existance before calling this method)
+		/// Links an item and a tag together (take care of checking item existence before calling this method)
 		/// </summary>
 		/// <param name="idItem">Existing item id</param>
 		/// <param name="idTag">Existing tag id</param>
@@ -1293,7 +1296,7 @@ namespace jalriRen.pellaNix
 		}
 
 		/// <summary>
-		/// Logs a error
+		/// Logs an error
 		/// </summary>
 		/// <param name="ex"></param>
 		private void ReportError(Exception ex)
@@ -1374,7 +1377,7 @@ namespace jalriRen.pellaNix
 				CGlobals.CommonNameIndex,
 				CGlobals.CommentsIndex,
 				CGlobals.CommonRatingIndex,
-				CGlobals.ThumbnailNoIndex,
+				CGlobals.CatalogTypeIndex,
 				CGlobals.CommonFlagsIndex
 			};
 			// The Id is set here because every later section loader relies on common info running
@@ -1396,7 +1399,7 @@ namespace jalriRen.pellaNix
 				CGlobals.FileChangeDateIndex,
 				CGlobals.FileCreateDateIndex,
 				CGlobals.FileSizeIndex,
-				3003,
+				w3Consts.W3_FIELD_FILE_NAME,
 				CGlobals.FileFlagsIndex,
 				CGlobals.FileMD5Index,
 				CGlobals.FileCrc32Index
@@ -1543,8 +1546,7 @@ namespace jalriRen.pellaNix
 						Logger.WriteLine(string.Format("ParseLoadInfoQuery FieldCount ({0}) != fields.Length ({1}) for sql={2}", reader.FieldCount, fields.Length, sql), Logger.Levels.DebugMessage);
 						return false;
 					}
-					int c = fields.Length;
-					for (int i = 0; i < c; i++)
+					for (int i = 0; i < fields.Length; i++)
 					{
 						item.SetValue(fields[i], reader[i]);
 					}
@@ -1560,7 +1562,7 @@ namespace jalriRen.pellaNix
 		}
 
 		/// <summary>
-		/// Returns list of straightchildren for the specified parent
+		/// Returns list of straight children for the specified parent
 		/// </summary>
 		/// <param name="idParentStrict"></param>
 		/// <param name="onlyFolders"></param>
@@ -1607,8 +1609,7 @@ namespace jalriRen.pellaNix
 					{
 						try
 						{
-							object val0 = reader.GetValue(0);
-							results.Add(Convert.ToUInt64(val0));
+							results.Add(Convert.ToUInt64(reader.GetValue(0)));
 						}
 						catch (Exception)
 						{
@@ -1632,7 +1633,7 @@ namespace jalriRen.pellaNix
 		public w3hid FindVolumeRecordForItem(w3hid idItem)
 		{
 			//Get all ids of files that belong to strict tree - scan depth is limitless
-			//Root item (volume recoed is a root item) will be the first one
+			//Root item (volume record is a root item) will be the first one
 			try
 			{
 				List<w3hid> chain = new List<w3hid>();
@@ -1666,7 +1667,7 @@ namespace jalriRen.pellaNix
 		}
 
 		/// <summary>
-		/// Lists full decendant tree of the virtual tree
+		/// Lists full descendant tree of the virtual tree
 		/// </summary>
 		/// <param name="idParent"></param>
 		/// <param name="onlyFolders">true for folders only, false for all files and folders</param>
@@ -1708,7 +1709,7 @@ namespace jalriRen.pellaNix
 		}
 
 		/// <summary>
-		/// Faster tham w3db::ListWholeBranchDecent. Returns list of all ids in decent branch for the root specified
+		/// Faster than w3db::ListWholeBranchDecent. Returns list of all ids in decent branch for the root specified
 		/// </summary>
 		/// <param name="idParent"></param>
 		/// <returns></returns>
@@ -1737,8 +1738,7 @@ namespace jalriRen.pellaNix
 					{
 						try
 						{
-							object val0 = reader.GetValue(0);
-							result.Add(Convert.ToUInt64(val0));
+							result.Add(Convert.ToUInt64(reader.GetValue(0)));
 						}
 						catch (Exception)
 						{
@@ -1802,7 +1802,7 @@ namespace jalriRen.pellaNix
 				return false;
 			}
 			// update new root size
-			if (oldRoot > 5)
+			if (oldRoot > w3Consts.W3_ID_TOP_LEVEL_LAST)
 			{
 				return UpdateFolderSize(oldRoot, true);
 			}
