@@ -135,8 +135,7 @@ namespace jalriRen
                         (sender, args) => { sbOut.Append(args.Data); };
                     process.ErrorDataReceived +=
                         (sender, args) => { sbErr.Append(args.Data); };
-                    var started = process.Start();
-                    if (!started) return 0;
+                    if (!process.Start()) return 0;
                     // Asynchronous reads must start before waiting. Otherwise a full stdout or
                     // stderr pipe could block the child until the timeout.
                     process.BeginOutputReadLine();
@@ -169,9 +168,7 @@ namespace jalriRen
                 if (!j.Parse(s)) return 0;
                 // The helper's JSON carries the result file name under key 7002, relative to the
                 // user's temp folder.
-                var pathName = Path.GetTempPath() +
-                               j.Get(7002);
-                strResult.Append(pathName);
+                strResult.Append(Path.GetTempPath() + j.Get(7002));
                 return 1;
             }
 
@@ -362,7 +359,7 @@ namespace jalriRen
                     }
                     // Same catalogue type as set by ProcessFileZipInternal, so both paths mark the
                     // archive item alike.
-                    item.CatalogType = 100;
+                    item.CatalogType = CGlobals.ArchiveFileType;
                     using (var treeItemRoot = new TreeItem(idItem, item.FileName, true))
                     {
                         if (rec.Count > 0 && rec.Id == 1)
@@ -406,7 +403,7 @@ namespace jalriRen
         /// <returns>True if a record was read, false at end of file or on error</returns>
         private bool GetNextRecordFromFile(BinaryReader file, PropertyList item)
         {
-            // Nothing really ckecks here for correct sequence of data
+            // Nothing really checks here for correct sequence of data
             try
             {
                 // Fills item with one record and returns false only at end of stream or on a read
@@ -616,7 +613,7 @@ namespace jalriRen
                         var key in
                         new[]
                         {
-                            ShItemProps.KeyFileDateModified, ShItemProps.KeyCoreItemFileSizeBytes, 3008
+                            ShItemProps.KeyFileDateModified, ShItemProps.KeyCoreItemFileSizeBytes, CGlobals.FileFlagsIndex
                         })
                     {
                         var cmp1 = ritem?.GetValue(key);
@@ -637,7 +634,7 @@ namespace jalriRen
             ritem.SetValue(ShItemProps.KeyFileDateModified, item.GetValue(ShItemProps.KeyFileDateModified));
             ritem.SetValue(ShItemProps.KeyFileDateCreated, item.GetValue(ShItemProps.KeyFileDateCreated));
             ritem.SetValue(ShItemProps.KeyFileCrc32, item.GetValue(ShItemProps.KeyFileCrc32));
-            ritem.SetValue(3009, item.GetValue(3009));
+            ritem.SetValue(CGlobals.FileMD5Index, item.GetValue(CGlobals.FileMD5Index));
             // Entries without their own modified date take both dates from the archive file's
             // item.
             if (string.IsNullOrEmpty(item.GetValue(ShItemProps.KeyFileDateModified)))
@@ -655,7 +652,7 @@ namespace jalriRen
             ritem.SetValue(9002, "1");
             ritem.SetValue(ShItemProps.kFilenamePathExists, "0");
             ritem.SetValue(ShItemProps.kFilenameFileExists, "1");
-            ritem.SetValue(3008, item.GetValue(3008));
+            ritem.SetValue(CGlobals.FileFlagsIndex, item.GetValue(CGlobals.FileFlagsIndex));
             if (id == 0)
             {
                 id = scanParams.Database.AddItem(ritem, currentFolderStore.Id, currentFolderStore.Id);
@@ -753,7 +750,7 @@ namespace jalriRen
                         }
                     }
                     UpdateFolderSizes(treeItemRoot, true, scanParam);
-                    item.CatalogType = 100;
+                    item.CatalogType = CGlobals.ArchiveFileType;
                     return true;
                 }
             }
@@ -769,14 +766,14 @@ namespace jalriRen
         /// ignoring case, or 0 if none does. Each child is loaded from the database, so the cost
         /// grows with the folder's size.
         /// </summary>
-        private ulong FindInCatalog(string name, ulong isParentStrict, ScanParams scanParams)
+        private ulong FindInCatalog(string name, ulong idParent, ScanParams scanParams)
         {
-            foreach (var value in scanParams.Database.ListChildsStrict(isParentStrict, false))
+            foreach (var value in scanParams.Database.ListChildsStrict(idParent, false))
             {
                 var item = scanParams.Database.LoadItem(value);
-                var sameName = string.Compare(name, item?.GetValue(3003),
+                var nameComparison = string.Compare(name, item?.GetValue(w3Consts.W3_FIELD_FILE_NAME),
                     StringComparison.CurrentCultureIgnoreCase);
-                if (sameName == 0)
+                if (nameComparison == 0)
                 {
                     return value;
                 }
