@@ -17,7 +17,7 @@ namespace jalriRen
         {
             ParamThisFilename,
             ParamCatalogFile,
-            ParamCommand,
+            ParamSettingsFile,
             ParentDecent,
             ParamPathToScan,
             ParamHwndOwner,
@@ -211,23 +211,16 @@ namespace jalriRen
                 _scanParams.GetLastThumbnail(out image, out _lastThumbnailPath);
                 // A failed resize gives null, and the picture already shown is kept.
                 var imageResized = ResizeImage(image, picThumb.Width, picThumb.Height);
-                try
+                // The picture shown before is released, and so is the scanner's copy once it
+                // was scaled down.
+                if (imageResized != null)
                 {
-                    // The picture shown before is released, and so is the scanner's copy once it
-                    // was scaled down.
-                    if (imageResized != null)
-                    {
-                        var shown = picThumb.Image;
-                        picThumb.Image = imageResized;
-                        shown?.Dispose();
-                    }
-                    if (imageResized != image)
-                        image?.Dispose();
+                    var shown = picThumb.Image;
+                    picThumb.Image = imageResized;
+                    shown?.Dispose();
                 }
-                catch (Exception)
-                {
-                    throw;
-                }
+                if (imageResized != image)
+                    image?.Dispose();
             }
             catch (Exception e)
             {
@@ -511,8 +504,7 @@ namespace jalriRen
                 if (args.Length != 3)
                     throw new ArgumentException(_scanParams.Translation.Translate(Properties.Resources.WrongNumberOfArgumentsPassed));
                 // GetCommandLineArgs puts the executable path at index 0, so the three arguments
-                // are program, catalog file and settings file. The settings file is read from the
-                // ParamCommand slot, index 2.
+                // are program, catalog file and settings file.
                 _scanParams.CatalogFile = args[(int)CommandLineParams.ParamCatalogFile];
                 if (!System.IO.File.Exists(_scanParams.CatalogFile))
                     throw new ArgumentException(string.Format(_scanParams.Translation.Translate(Properties.Resources.CatalogFileDoesNotExist), _scanParams.CatalogFile));
@@ -524,7 +516,7 @@ namespace jalriRen
                     throw new ArgumentException(string.Format(_scanParams.Translation.Translate(Properties.Resources.CannotOpenCatalogFileForWriting), _scanParams.CatalogFile));
 
                 //the third param is the path to the json file with the scan settings
-                var szSettingsFile = args[(int)CommandLineParams.ParamCommand];
+                var szSettingsFile = args[(int)CommandLineParams.ParamSettingsFile];
 
                 var json = new SimpleJson();
                 Logger.WriteLine("[LoadScanParams] An attempt to load the JSON file", Logger.Levels.DebugMessage);
@@ -538,8 +530,6 @@ namespace jalriRen
                 var color0b = Color.FromArgb(160, 159, 160);
                 var color1 = Color.FromArgb(233, 237, 241);
                 var color1b = Color.FromArgb(237, 239, 240);
-                Color color2 = Color.FromArgb(207, 221, 238); //default
-                Color color2b = Color.FromArgb(217, 227, 238); //default
                 // Only "black" and "silver" change colours. Any other theme, or none, keeps the
                 // designer colours.
                 if (string.Compare(szTheme, "black", StringComparison.InvariantCultureIgnoreCase) == 0)

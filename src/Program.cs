@@ -19,7 +19,7 @@ namespace jalriRen
             // can be written.
             if(Settings.LogFileEnabled)
             {
-                var logFile = Settings.LogFileLocation == 1 
+                var logFolder = Settings.LogFileLocation == 1 
                     ? Environment.SpecialFolder.Desktop 
                     : Environment.SpecialFolder.ApplicationData;
                 Logger.Levels logLevel = Logger.Levels.Warning;
@@ -34,7 +34,7 @@ namespace jalriRen
                 }
                 // The special folder enum value is passed as an int; location 1 selects the
                 // desktop, anything else the application data folder.
-                Logger.StartLogging((int)logFile, logLevel);
+                Logger.StartLogging((int)logFolder, logLevel);
                 Logger.WriteLine(string.Format("DiskScanner started. Version={0} / {1}", Assembly.GetExecutingAssembly().GetName().Version, Application.ProductVersion), Logger.Levels.DebugMessage);
                 Logger.WriteLine(string.Format("Evnironment Version={0}", Environment.Version), Logger.Levels.DebugMessage);
                 Logger.WriteLine(string.Format("Windows {0} {1}", Environment.OSVersion.Version, Win64Checker.Is64BitOperatingSystem ? "x64" : "x86"), Logger.Levels.DebugMessage);
