@@ -127,7 +127,6 @@ namespace jalriRen
 
         public bool LoadFromStream(Stream stream, bool makeThumbnail)
         {
-            var result = false;
             try
             {
                 // The stream must stay open while the image is alive, which is why the image is
@@ -141,7 +140,7 @@ namespace jalriRen
             {
                 Logger.WriteLine(e, Logger.Levels.CriticalError);
             }
-            return result;
+            return false;
         }
 
         /// <summary>
@@ -160,7 +159,7 @@ namespace jalriRen
                 var prop = src.GetPropertyItem(PropertyTagOrientation);
                 if (prop != null)
                 {
-                    orientation = VoidToInt(prop.Value);
+                    orientation = BytesToUInt(prop.Value);
                 }
             }
             catch(Exception err)
@@ -240,7 +239,7 @@ namespace jalriRen
         }
 
         // just cast full value
-        private uint VoidToInt(byte[] data)
+        private uint BytesToUInt(byte[] data)
         {
             if (data == null || data.Length == 0)
             {
@@ -248,11 +247,10 @@ namespace jalriRen
             }
             try
             {
-                var dataLen = data.Length;
-                switch (dataLen)
+                switch (data.Length)
                 {
                     case 4:
-                        return (uint)BitConverter.ToUInt32(data, 0);
+                        return BitConverter.ToUInt32(data, 0);
                     case 2:
                         return BitConverter.ToUInt16(data, 0);
                     case 8:

@@ -36,10 +36,10 @@ namespace jalriRen
         // process start folder
         public ulong IdParentDecent;       // non-strict. When we go through directories, all directories are possible parent ones
         // parent directories
-        public ulong IdParentStrict;  // Strict. We add there real object wich already was been added
+        public ulong IdParentStrict;  // Strict. We add there real object which already was been added
         public ulong IdAddedRoot;
         // sync folder
-        public ulong IdSyncRoot;         // root debug for syncronisation
+        public ulong IdSyncRoot;         // root debug for synchronisation
         public bool KeepCommentsOnSync;  // whether keep the comments or let them be updated from the file
         private string _scanLockFilePath = string.Empty;
         /// <summary>
@@ -74,7 +74,7 @@ namespace jalriRen
         public int Videos;
         public int Archives;
         public volatile bool StopRequested;           // user has asked to stop
-        public bool IsFile;                           // is it a siple file
+        public bool IsFile;                           // is it a simple file
         public bool IsRoot;                           // whether it is a real root
         public bool IsRootDetected;                   // is it a root ?
         public readonly Translation Translation = new Translation();   // необходим для отчета о проделанной работе

@@ -29,7 +29,7 @@ namespace jalriRen
         private const int kRawTempFileField = 7002;
 
         /// <summary>
-        /// Gest default extensions handled by this plugin.
+        /// Gets default extensions handled by this plugin.
         /// </summary>
         public static string DefaultExtensions
         {

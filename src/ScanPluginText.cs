@@ -11,7 +11,7 @@ namespace jalriRen
     internal class ScanPluginText : ScanPluginBase
     {
         /// <summary>
-        /// Gest default extensions handled by this plugin.
+        /// Gets default extensions handled by this plugin.
         /// </summary>
         public static string DefaultExtensions
         {

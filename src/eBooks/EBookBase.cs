@@ -72,14 +72,14 @@ namespace jalriRen.eBooks
 
         void WriteListToFile(BinaryWriter writer, int fieldCode, List<string> list)
         {
-            foreach (var key in list)
+            foreach (var value in list)
             {
                 // Each record is a uint code, a uint character count, then 2 bytes per UTF-16
                 // character in platform byte order. For example, "Abc" gives code, 3, then 6
                 // bytes. The count is taken after stripping tags, and empty lists write nothing.
                 writer.Write((uint)fieldCode);
 
-                var stripped = StripHtmlTags(key);
+                var stripped = StripHtmlTags(value);
 
                 writer.Write((uint)stripped.Length);
 
